@@ -1,0 +1,95 @@
+using System.IO;
+
+namespace LectionEncoder2
+{
+	/// <summary>
+	/// One answer record read in place from the decoded test stream: a 3-byte text length, a 1-byte
+	/// correctness flag, then the text itself.
+	/// </summary>
+	public struct AnswerItem
+	{
+		private string answer;
+		public string Answer
+		{
+			get
+			{
+				return answer;
+			}
+		}
+
+		private bool isTrue;
+		public bool IsTrue
+		{
+			get
+			{
+				return isTrue;
+			}
+		}
+
+		/// <summary>
+		/// Advances the stream by exactly 4 + length bytes; any short read throws, so a truncated
+		/// record never yields a partial answer.
+		/// </summary>
+		public AnswerItem (MemoryStream memoryStream, string UspfFilePath)
+		{
+			#region Объявляем локальные переменные
+			int unitLenght;
+			int answerLength;
+
+			byte[] lenthBytes;
+			int lenthBytesRead;
+
+			byte[] answerIsTrueBytes;
+			int answerIsTrueBytesRead;
+
+			byte[] answerBytes;
+			int answerBytesRead;
+			#endregion
+
+			#region Размер примечаий: размер данных 3 байта
+			unitLenght = 3;
+
+			lenthBytes = new byte [unitLenght];
+			lenthBytesRead = memoryStream.Read (lenthBytes, 0, lenthBytes.Length);
+
+			if (lenthBytesRead != lenthBytes.Length)
+			{
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+			}
+
+			// The length is decimal text, not binary; "012" gives 12 bytes of answer text.
+			// int.Parse throws on non-digits.
+			answerLength = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (lenthBytes));
+			#endregion
+
+			#region Является ли ответ правильным: размер данных 1 байт
+			unitLenght = 1;
+			
+			answerIsTrueBytes = new byte [unitLenght];
+			answerIsTrueBytesRead = memoryStream.Read (answerIsTrueBytes, 0, answerIsTrueBytes.Length);
+
+			if (answerIsTrueBytesRead != answerIsTrueBytes.Length)
+			{
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+			}
+			
+			int anwerIsTrueInt = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerIsTrueBytes));
+
+			// Only the digit 1 marks a correct answer; any other digit reads as false.
+			isTrue = anwerIsTrueInt == 1;
+			#endregion
+
+			#region Текст примечаий
+			answerBytes = new byte [answerLength];
+			answerBytesRead = memoryStream.Read (answerBytes, 0, answerBytes.Length);
+
+			if (answerBytesRead != answerBytes.Length)
+			{
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+			}
+			
+			answer = Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerBytes);
+			#endregion
+		}
+	}
+}

@@ -1,0 +1,174 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+namespace LectionEncoder2
+{
+	/// <summary>
+	/// Top bar: opens a .ussf menu file and searches lectures by number within the type chosen in
+	/// the combo box.
+	/// </summary>
+	public class PanelSearch : Panel
+	{
+		public event LectionLoadHandler LectionLoad;
+		public event LectionSearchHandler LectionSearch;
+		private Button button1 = new Button(64, "Каталог");
+		private Label label1 = new Label();
+		private ComboBox comboBox = new ComboBox();
+		private Label label2 = new Label();
+		private Button button2 = new Button(64, "Найти");
+		private Label label3 = new Label();
+		private TextBox textBox = new TextBox();
+		private OpenFileDialog openFileDialog = new OpenFileDialog();
+		public PanelSearch()
+		{
+			base.SuspendLayout();
+			base.Dock = DockStyle.Top;
+			base.Height = 22;
+			this.button1.Dock = DockStyle.Left;
+			this.button1.Click += new EventHandler(this.button1_Click);
+			this.openFileDialog.DefaultExt = "ussf";
+			this.openFileDialog.Filter = "Меню слайд-лекций (*.ussf)|*.ussf|Все файлы|*.*";
+			this.openFileDialog.Title = "Открыть меню слайд-лекций";
+			this.label1.Text = string.Empty;
+			this.label1.Dock = DockStyle.Left;
+			this.label1.Width = 4;
+			this.comboBox.AutoSize = false;
+			this.comboBox.TabIndex = 0;
+			this.comboBox.Width = 48;
+			this.comboBox.Dock = DockStyle.Left;
+			this.comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+			this.comboBox.Items.AddRange(new string[]
+			{
+				"sl",
+				"sd",
+				"st"
+			});
+			this.label2.Text = string.Empty;
+			this.label2.Dock = DockStyle.Left;
+			this.label2.Width = 4;
+			this.button2.Enabled = false;
+			this.button2.Dock = DockStyle.Left;
+			this.button2.Click += new EventHandler(this.button2_Click);
+			this.label3.Text = string.Empty;
+			this.label3.Dock = DockStyle.Left;
+			this.label3.Width = 4;
+			this.textBox.Enabled = false;
+			this.textBox.AutoSize = false;
+			this.textBox.Multiline = false;
+			this.textBox.WordWrap = false;
+			this.textBox.TabIndex = 1;
+			this.textBox.BorderStyle = BorderStyle.FixedSingle;
+			this.textBox.MaxLength = 80;
+			this.textBox.Width = 440;
+			this.textBox.Dock = DockStyle.Left;
+			this.textBox.TextChanged += new EventHandler(this.textBox_TextChanged);
+			this.textBox.KeyDown += new KeyEventHandler(this.textBox_KeyDown);
+			base.Controls.AddRange(new Control[]
+			{
+				this.textBox,
+				this.label3,
+				this.button2,
+				this.label2,
+				this.comboBox,
+				this.label1,
+				this.button1
+			});
+			base.ResumeLayout(false);
+		}
+		private void textBox_TextChanged(object sender, EventArgs e)
+		{
+			this.button2.Enabled = (this.textBox.TextLength > 0);
+		}
+		private void textBox_KeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.KeyData == Keys.Return)
+			{
+				this.button2_Click(sender, EventArgs.Empty);
+			}
+		}
+		/// <summary>
+		/// Picks "sl" as the default type; called from the form's OnLoad.
+		/// </summary>
+		public void SetValueDefault()
+		{
+			this.comboBox.SelectedIndex = 0;
+		}
+		private void button1_Click(object sender, EventArgs e)
+		{
+			if (this.openFileDialog.ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
+			if (this.LectionLoad != null)
+			{
+				this.LectionLoad((string)this.comboBox.SelectedItem, this.openFileDialog.FileName);
+			}
+			// Search becomes possible only after a menu file was chosen, even when no handler is
+			// attached.
+			this.textBox.Enabled = true;
+		}
+		/// <summary>
+		/// Every run of non-digit characters becomes one separator, e.g. "12, 7-300" gives 12, 7
+		/// and 300. Numbers outside 1..9999 are dropped. Any error, including an empty result or a
+		/// number too large for int, only clears the text box.
+		/// </summary>
+		private void button2_Click(object sender, EventArgs e)
+		{
+			try
+			{
+				if (this.LectionSearch == null)
+				{
+					return;
+				}
+				string text = this.textBox.Text;
+				string str = string.Empty;
+				foreach (char c in text)
+				{
+					if (char.IsNumber(c))
+					{
+						str += c.ToString();
+					}
+					else
+					{
+						str += " ";
+					}
+				}
+				str = str.Trim();
+				while (str.IndexOf("  ") > -1)
+				{
+					str = str.Replace("  ", " ");
+				}
+				if (str == string.Empty)
+				{
+					throw new EncoderException("Строка поиска пуста.");
+				}
+				string[] array = str.Split(new char[]
+				{
+					' '
+				});
+				ArrayList arrayList = new ArrayList();
+				string[] array2 = array;
+				for (int i = 0; i < array2.Length; i++)
+				{
+					string value = array2[i];
+					int num = int.Parse(value);
+					if (num > 0 && num <= 9999)
+					{
+						arrayList.Add(num);
+					}
+				}
+				if (arrayList.Count == 0)
+				{
+					throw new EncoderException("Нет номеров для поиска.");
+				}
+				// The text is selected so the next typing replaces it.
+				this.textBox.SelectAll();
+				this.LectionSearch((string)this.comboBox.SelectedItem, (int[])arrayList.ToArray(typeof(int)));
+			}
+			catch
+			{
+				this.textBox.Clear();
+			}
+		}
+	}
+}
