@@ -306,7 +306,8 @@ namespace LectionEncoder2
 
 							g.DrawImage(bitmap2, new Rectangle(new Point(0, 0), Root.ApplicationSettings.JpgSettings.OriginalSize));
 						}
-						bitmap3.SetPropertyItem(Root.PropertyTagSoftwareUsed);
+						if (Root.ApplicationSettings.JpgSettings.SoftwareUsed)
+							bitmap3.SetPropertyItem(Root.PropertyTagSoftwareUsed);
 						using (MemoryStream memoryStreamDestination = new MemoryStream())
 						{
 							bitmap3.Save(memoryStreamDestination, jpgImageCodecInfo, jpgEncoderParameters);
@@ -389,7 +390,8 @@ namespace LectionEncoder2
 
 									g.DrawImage(bitmapTemp, new Rectangle(new Point(0, 0), Root.ApplicationSettings.JpgSettings.ThumbnailSize));
 								}
-								bitmapTo.SetPropertyItem(Root.PropertyTagSoftwareUsed);
+								if (Root.ApplicationSettings.JpgSettings.SoftwareUsed)
+									bitmapTo.SetPropertyItem(Root.PropertyTagSoftwareUsed);
 								using (MemoryStream memoryStreamDestination = new MemoryStream())
 								{
 									bitmapTo.Save(memoryStreamDestination, JpgImageCodecInfo, JpgEncoderParameters);

@@ -690,7 +690,7 @@ namespace LectionEncoder2
 				bitmap.SetResolution(
 					Root.ApplicationSettings.JpgSettings.ResolutionDpi,
 					Root.ApplicationSettings.JpgSettings.ResolutionDpi);
-				bitmap.SetPropertyItem(Root.PropertyTagSoftwareUsed);
+				if (Root.ApplicationSettings.JpgSettings.SoftwareUsed) bitmap.SetPropertyItem(Root.PropertyTagSoftwareUsed);
 				using (Graphics graphics = Graphics.FromImage(bitmap))
 				{
 					graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;

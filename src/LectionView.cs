@@ -332,7 +332,7 @@ namespace LectionEncoder2
 			//В конец каждого потока добавляю пустой объект LectionItem 
 			//для уведомления о завершении copy
 			foreach (ThreadItem thread in threads)
-				if (thread.ThreadType == LectionThreadType.SlowCopy)
+				if (thread.ThreadType == ThreadType.Build)
 					thread.Enqueue(new LectionItem());
 		}
 
