@@ -98,6 +98,7 @@ namespace LectionEncoder2
 		/// </summary>
 		[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 		[Guid("15CC68E3-27CC-4ecd-B222-3F5D02D80BD5")]
+		[ComImport]
 		private interface IWMHeaderInfo3
 		{
 			uint GetAttributeCount([In] ushort StreamNumber,out ushort AttributeCount);
@@ -258,6 +259,7 @@ namespace LectionEncoder2
 		/// </summary>
 		[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 		[Guid("96406BD9-2B2B-11d3-B36B-00C04F6108FF")]
+		[ComImport]
 		private interface IWMMetadataEditor
 		{
 			uint Open([In][MarshalAs(UnmanagedType.LPWStr)] string MediaFilePath);

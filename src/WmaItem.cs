@@ -273,19 +273,19 @@ namespace LectionEncoder2
 					this.duration = wmEditor.Duration;
 					if (this.duration < Root.ApplicationSettings.WmaSettings.DurationMin)
 					{
-						throw new EncoderException("Время звучания: {0:hh:mm:ss} < {1:hh:mm:ss}!",
+						throw new EncoderException("Время звучания: {0:hh\\:mm\\:ss} < {1:hh\\:mm\\:ss}!",
 							this.duration, Root.ApplicationSettings.WmaSettings.DurationMin);
 					}
 					if (this.duration > Root.ApplicationSettings.WmaSettings.DurationMax)
 					{
 						this.lectionItem.AppendMessage(MessageType.Warning,
-							"Время звучания: {0:hh:mm:ss} > {1:hh:mm:ss}!",
+							"Время звучания: {0:hh\\:mm\\:ss} > {1:hh\\:mm\\:ss}!",
 							this.duration, Root.ApplicationSettings.WmaSettings.DurationMax);
 						if (Root.ApplicationSettings.WmaSettings.DurationMaxTrim == true)
 						{
 							this.duration = Root.ApplicationSettings.WmaSettings.DurationMax;
 							this.lectionItem.AppendMessage(MessageType.Warning,
-								"Время звучания будет ограничено: {0:hh:mm:ss}!",
+								"Время звучания будет ограничено: {0:hh\\:mm\\:ss}!",
 								this.duration);
 						}
 					}
@@ -452,7 +452,7 @@ namespace LectionEncoder2
 				if (this.encodeSuccess == true)
 				{
 					this.lectionItem.AppendMessage(
-						"Время перекодирования звуковой дорожки: {0:mm:ss.fff}.",
+						"Время перекодирования звуковой дорожки: {0:mm\\:ss\\.fff}.",
 						this.wmaEncodingTime);
 					this.lectionItem.AppendMessage(
 						MessageType.Ok,
