@@ -137,7 +137,7 @@ namespace LectionEncoder2
 			GC.Collect();
 		}
 		/// <summary>
-		/// After each item it stops only when no build thread is still alive and its own queue is
+		/// On each pass it stops only when no build thread is still alive and its own queue is
 		/// empty, then saves the menu once and exits.
 		/// </summary>
 		public void Compress()
@@ -150,23 +150,24 @@ namespace LectionEncoder2
 					{
 						Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 						Thread.Sleep(1000);
-						if (this.Count == 0)
+						// The end is checked on every pass, so the menu is saved even when the last
+						// item is done before the build threads have read their end markers.
+						if (this.Count > 0)
 						{
-							continue;
+							LectionItem lectionItem = this.Dequeue();
+							// Saving runs at least at AboveNormal, or at the configured priority if
+							// that is higher.
+							Thread.CurrentThread.Priority = ((Root.ApplicationSettings.AllSettings.ThreadPriority > ThreadPriority.AboveNormal) ? Root.ApplicationSettings.AllSettings.ThreadPriority : ThreadPriority.AboveNormal);
+							lectionItem.SaveFiles();
+							GC.Collect();
+							Thread.CurrentThread.Priority = Root.ApplicationSettings.AllSettings.ThreadPriority;
+							lectionItem.CompressFiles();
+							GC.Collect();
+							Thread.CurrentThread.Priority = ThreadPriority.Lowest;
+							lectionItem.Final();
+							GC.Collect();
+							Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 						}
-						LectionItem lectionItem = this.Dequeue();
-						// Saving runs at least at AboveNormal, or at the configured priority if
-						// that is higher.
-						Thread.CurrentThread.Priority = ((Root.ApplicationSettings.AllSettings.ThreadPriority > ThreadPriority.AboveNormal) ? Root.ApplicationSettings.AllSettings.ThreadPriority : ThreadPriority.AboveNormal);
-						lectionItem.SaveFiles();
-						GC.Collect();
-						Thread.CurrentThread.Priority = Root.ApplicationSettings.AllSettings.ThreadPriority;
-						lectionItem.CompressFiles();
-						GC.Collect();
-						Thread.CurrentThread.Priority = ThreadPriority.Lowest;
-						lectionItem.Final();
-						GC.Collect();
-						Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 						bool flag = false;
 						foreach (ThreadItem threadItem in this.threads)
 						{

@@ -150,6 +150,29 @@ namespace LectionEncoder2.Tests
 			return string.Format("{0:0000}. {1};{2}/{2}.ussf", number, title, name);
 		}
 
+		/// <summary>
+		/// A test file: each question is its text, then its answers, the right ones marked
+		/// with a leading '+'; the bytes are shifted down by two, as UspfItem expects them.
+		/// </summary>
+		public static void Uspf(string path, params string[][] questions)
+		{
+			Encoding encoding = Encoding.GetEncoding(1251);
+			StringBuilder text = new StringBuilder(string.Format("HEADER {0,5}", questions.Length));
+			foreach (string[] question in questions)
+			{
+				text.AppendFormat("{0:000}{1:000}{2}", encoding.GetByteCount(question[0]), (question.Length - 1) * 10, question[0]);
+				for (int i = 1; i < question.Length; i++)
+				{
+					string answer = question[i].TrimStart('+');
+					text.AppendFormat("{0:000}{1}{2}", encoding.GetByteCount(answer), question[i].StartsWith("+") ? 1 : 0, answer);
+				}
+			}
+			byte[] bytes = encoding.GetBytes(text.ToString());
+			for (int i = 0; i < bytes.Length; i++)
+				bytes[i] -= 2;
+			File.WriteAllBytes(path, bytes);
+		}
+
 		public static string Menu(string menuDirectory, params string[] lines)
 		{
 			string path = Path.Combine(menuDirectory, "menu.ussf");
@@ -166,25 +189,23 @@ namespace LectionEncoder2.Tests
 	{
 		public static readonly List<string> Messages = new List<string>();
 
-		static Ui()
+		/// <summary>
+		/// Closes the open message boxes and keeps their texts; a timer calls it inside their own
+		/// message loops.
+		/// </summary>
+		static void CloseMessageBoxes()
 		{
-			Application.Idle += delegate
-			{
-				foreach (Form form in new List<Form>(EnumerateForms()))
-				{
-					FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-					if (text == null)
-						continue;
-					Messages.Add((string)text.GetValue(form));
-					form.Close();
-				}
-			};
-		}
-
-		static IEnumerable<Form> EnumerateForms()
-		{
+			List<Form> forms = new List<Form>();
 			foreach (Form form in Application.OpenForms)
-				yield return form;
+				forms.Add(form);
+			foreach (Form form in forms)
+			{
+				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (text == null)
+					continue;
+				Messages.Add((string)text.GetValue(form));
+				form.Close();
+			}
 		}
 
 		public static object Call(object target, string method, params object[] args)
@@ -200,12 +221,18 @@ namespace LectionEncoder2.Tests
 		public static void Pump(Func<bool> done, int seconds)
 		{
 			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done())
+			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
 			{
-				if (DateTime.Now > end)
-					throw new TimeoutException();
-				Application.DoEvents();
-				Thread.Sleep(20);
+				timer.Interval = 100;
+				timer.Tick += delegate { CloseMessageBoxes(); };
+				timer.Start();
+				while (!done())
+				{
+					if (DateTime.Now > end)
+						throw new TimeoutException();
+					Application.DoEvents();
+					Thread.Sleep(20);
+				}
 			}
 		}
 
