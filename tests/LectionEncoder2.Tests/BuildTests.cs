@@ -21,7 +21,7 @@ namespace LectionEncoder2.Tests
 			Program.LoadSmall(directory, "all:DirectoryDestination=" + destination, "all:Directory7z=" + directory7z, "ussf:GenerateNew=false");
 			string lecture = Data.Lecture(directory, "Тема", "sl", 12, 3, 12, "1234.56.78.90");
 			Directory.CreateDirectory(Path.Combine(directory, "test"));
-			Data.Uspf(Path.Combine(directory, "test", "test12.uspf"), new[] { "Вопрос?", "+Да", "Нет" });
+			Data.Uspf(Path.Combine(directory, "test", "test12.uspf"), Data.Questions(new[] { "Вопрос?", "+Да", "Нет" }));
 			FormMain form = Ui.Open("sl", Data.Menu(directory, "Блок", lecture));
 
 			Ui.Call(form, "button1_Click", null, EventArgs.Empty);
@@ -53,6 +53,10 @@ namespace LectionEncoder2.Tests
 			Assert.Equal(new byte[] { 0xD2, 0x04, 56, 78, 90 }, inner.Skip(4).Take(5));
 			Assert.Equal(12, BitConverter.ToInt16(inner, 9));
 			Assert.Equal(guid.ToByteArray(), inner.Skip(inner.Length - 16));
+			// The source and new hash of each slide, in the new ussf's order, stand before the GUID.
+			byte[] slides = inner.Skip(inner.Length - 16 - 3 * 32).Take(3 * 32).ToArray();
+			Assert.Equal(MD5.Create().ComputeHash(File.ReadAllBytes(Path.Combine(directory, "sl0012", "003.jpg"))), slides.Skip(64).Take(16));
+			Assert.Equal(MD5.Create().ComputeHash(File.ReadAllBytes(Path.Combine(lectionDirectory, "0002.jpg"))), slides.Skip(80).Take(16));
 
 			Assert.Equal(new[] { "@", "Блок", "0012. 0012. Тема;sl0012/sl0012.ussf" }, File.ReadAllLines(Path.Combine(directory7z, "menu-sl.ussf"), Encoding.GetEncoding(1251)));
 		}

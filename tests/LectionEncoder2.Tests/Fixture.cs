@@ -130,17 +130,19 @@ namespace LectionEncoder2.Tests
 		}
 
 		/// <summary>
-		/// Writes folder type+NNNN under menuDirectory with lecture.wma, slides 001.jpg and on, one
-		/// every step seconds from step, and its ussf file; returns the menu line of it.
+		/// Writes folder type+NNNN under menuDirectory with lecture.wma (none when seconds is 0),
+		/// slides 001.jpg and on, one every step seconds from step, and its ussf file; returns the
+		/// menu line of it.
 		/// </summary>
 		public static string Lecture(string menuDirectory, string title, string type, int number, int slides, int seconds, string firstSlideText = "Slide 1")
 		{
 			string name = string.Format("{0}{1:0000}", type, number);
 			string directory = Path.Combine(menuDirectory, name);
 			Directory.CreateDirectory(directory);
-			Wma(Path.Combine(directory, "lecture.wma"), seconds, title, "Lecturer");
+			if (seconds > 0)
+				Wma(Path.Combine(directory, "lecture.wma"), seconds, title, "Lecturer");
 			StringBuilder ussf = new StringBuilder("lecture.wma\r\n");
-			int step = seconds / (slides + 1);
+			int step = Math.Max(1, seconds / (slides + 1));
 			for (int i = 1; i <= slides; i++)
 			{
 				Slide(Path.Combine(directory, string.Format("{0:000}.jpg", i)), i == 1 ? firstSlideText : "Slide " + i);
@@ -151,10 +153,18 @@ namespace LectionEncoder2.Tests
 		}
 
 		/// <summary>
-		/// A test file: each question is its text, then its answers, the right ones marked
-		/// with a leading '+'; the bytes are shifted down by two, as UspfItem expects them.
+		/// Rewrites the ussf file of lecture folder name.
 		/// </summary>
-		public static void Uspf(string path, params string[][] questions)
+		public static void Ussf(string menuDirectory, string name, params string[] lines)
+		{
+			File.WriteAllLines(Path.Combine(menuDirectory, name, name + ".ussf"), lines, Encoding.GetEncoding(1251));
+		}
+
+		/// <summary>
+		/// The records of a test file: each question is its text, then its answers, the right
+		/// ones marked with a leading '+'.
+		/// </summary>
+		public static string Questions(params string[][] questions)
 		{
 			Encoding encoding = Encoding.GetEncoding(1251);
 			StringBuilder text = new StringBuilder(string.Format("HEADER {0,5}", questions.Length));
@@ -167,7 +177,15 @@ namespace LectionEncoder2.Tests
 					text.AppendFormat("{0:000}{1}{2}", encoding.GetByteCount(answer), question[i].StartsWith("+") ? 1 : 0, answer);
 				}
 			}
-			byte[] bytes = encoding.GetBytes(text.ToString());
+			return text.ToString();
+		}
+
+		/// <summary>
+		/// A test file of the text, its bytes shifted down by two as UspfItem expects them.
+		/// </summary>
+		public static void Uspf(string path, string text)
+		{
+			byte[] bytes = Encoding.GetEncoding(1251).GetBytes(text);
 			for (int i = 0; i < bytes.Length; i++)
 				bytes[i] -= 2;
 			File.WriteAllBytes(path, bytes);
