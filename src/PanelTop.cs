@@ -145,6 +145,7 @@ namespace LectionEncoder2
 
 					Thread.CurrentThread.Priority = Root.ApplicationSettings.AllSettings.ThreadPriority;
 					string[] files = Directory.GetFiles( lectionNode.LectionDirectorySource, "00?.jpg" );
+					Array.Sort( files );
 					// At most ImageCount slides are shown in turn; the first is held for 1.5 s and
 					// the rest for 0.75 s, and a new request cuts the cycle short.
 					int count = ( previewBox.ImageCount < files.Length ? previewBox.ImageCount : files.Length );

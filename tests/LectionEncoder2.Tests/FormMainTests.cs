@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -63,13 +64,32 @@ namespace LectionEncoder2.Tests
 		{
 			string directory = Data.Temp();
 			Program.LoadSmall(directory);
-			FormMain form = Ui.Open("sl", Data.Menu(directory, "Блок", Data.Lecture(directory, "Первая", "sl", 12, 3, 0), Data.Lecture(directory, "Вторая", "sl", 13, 3, 0)));
+			string second = Data.Lecture(directory, "Вторая", "sl", 13, 6, 0);
+			// The lower part of slide i is filled with red i * 40, so that a pixel of the preview
+			// tells the slides apart.
+			for (int i = 1; i <= 6; i++)
+			{
+				string path = Path.Combine(directory, "sl0013", string.Format("{0:000}.jpg", i));
+				Bitmap bitmap;
+				using (Image slide = Image.FromFile(path))
+					bitmap = new Bitmap(slide);
+				using (bitmap)
+				{
+					using (Graphics graphics = Graphics.FromImage(bitmap))
+					using (Brush brush = new SolidBrush(Color.FromArgb(i * 40, 0, 0)))
+						graphics.FillRectangle(brush, 0, 400, 768, 176);
+					bitmap.Save(path, ImageFormat.Jpeg);
+				}
+			}
+			FormMain form = Ui.Open("sl", Data.Menu(directory, "Блок", Data.Lecture(directory, "Первая", "sl", 12, 3, 0), second));
 			PreviewBox previewBox = Ui.Field<PreviewBox>(Ui.Field<PanelTop>(form, "panelTop"), "previewBox");
 			PictureBox pictureBox = Ui.Field<PictureBox>(previewBox, "pictureBox");
+			Func<Color> pixel = () => ((Bitmap)pictureBox.Image).GetPixel(pictureBox.Image.Width / 2, pictureBox.Image.Height * 9 / 10);
 
 			form.lectionTreeView.SelectedNode = Lectures(form)[1];
 
-			Ui.Pump(() => previewBox.LectionNumber == "sl0013" && pictureBox.Image != null, 30);
+			Ui.Pump(() => previewBox.LectionNumber == "sl0013" && pictureBox.Image != null && pixel().B < 60, 30);
+			Assert.InRange(pixel().R, 20, 60);
 		}
 
 		[Fact]
