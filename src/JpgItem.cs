@@ -153,7 +153,7 @@ namespace LectionEncoder2
 			}
 
 			//Проверка длины
-			if (!(fileLengthTest = (fileLength = Info.Length) > Root.ApplicationSettings.JpgSettings.LengthMin))
+			if (!(fileLengthTest = (fileLength = Info.Length) >= Root.ApplicationSettings.JpgSettings.LengthMin))
 			{
 				if (Root.JpgFileExistsStrong)
 					throw new EncoderException("jpg-файл меньше {0} байт : \"{1}\".", Root.ApplicationSettings.JpgSettings.LengthMin, JpgFileName);
@@ -444,18 +444,18 @@ namespace LectionEncoder2
 			// released after encoding.
 			using (Bitmap bitmapFrom = (Bitmap)Image.FromFile(JpgFilePath, true))
 			{
-				// The crop takes a quarter of the height from the top and an eighth of the width
-				// from each side, and then stretches the rest to the full size. Example: at
+				// The crop takes a quarter of the source's height from the top and an eighth of its
+				// width from each side, and then stretches the rest to the full size. Example: at
 				// 800x600 it takes x=100, y=150, w=600, h=450.
-				float leftMarginTotal = Root.ApplicationSettings.JpgSettings.OriginalSize.Height / 4f;
-				float rightMarginTotal = Root.ApplicationSettings.JpgSettings.OriginalSize.Width / 8f;
+				float leftMarginTotal = bitmapFrom.Height / 4f;
+				float rightMarginTotal = bitmapFrom.Width / 8f;
 
 				RectangleF rectangleFrom = new RectangleF
 				(
 					rightMarginTotal,
 					leftMarginTotal,
-					Root.ApplicationSettings.JpgSettings.OriginalSize.Width - rightMarginTotal * 2,
-					Root.ApplicationSettings.JpgSettings.OriginalSize.Height - leftMarginTotal
+					bitmapFrom.Width - rightMarginTotal * 2,
+					bitmapFrom.Height - leftMarginTotal
 				);
 
 				RectangleF rectangleTo = new RectangleF

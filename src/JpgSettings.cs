@@ -103,9 +103,9 @@ namespace LectionEncoder2
 
 						case "MinimumSize": minimumSize				= GetSize( node.Attributes[ "value" ].Value ); break;
 
-						// The dot is changed to a comma before parsing with the current culture,
-						// so "96.5" parses only where the comma is the decimal separator.
-						case "ResolutionDpi": resolutionDpi			= Single.Parse( node.Attributes[ "value" ].Value.Replace( ".", "," ) ); break;
+						// The comma is changed to a dot before parsing with the invariant culture,
+						// so "96.5" and "96,5" both parse whatever the current culture.
+						case "ResolutionDpi": resolutionDpi			= Single.Parse( node.Attributes[ "value" ].Value.Replace( ",", "." ), CultureInfo.InvariantCulture ); break;
 
 						case "SoftwareUsed": softwareUsed			= Boolean.Parse( node.Attributes[ "value" ].Value ); break;
 

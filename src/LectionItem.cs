@@ -384,7 +384,7 @@ namespace LectionEncoder2
 		/// Besides marking the row, the error path unchecks the item and drops the loaded data.
 		/// Later steps find null fields.
 		/// </summary>
-		private void SetStatusError()
+		public void SetStatusError()
 		{
 			this.ListView.Invoke(new ProcessHandler(this.SetStatusErrorCrossThread));
 		}
@@ -844,7 +844,7 @@ namespace LectionEncoder2
 			this.jpgEncodingCount = jpgEncodingCount;
 			DateTime endTimestamp = DateTime.Now;
 			this.jpgEncodingTime = endTimestamp.Subtract(beginTimestamp);
-			this.AppendMessage("Время перекодирования слайдов: {0:mm\\:ss\\.fff}/{1:0.000}.", this.jpgEncodingTime, this.jpgEncodingTime.TotalSeconds / this.jpgEncodingCount);
+			this.AppendMessage("Время перекодирования слайдов: {0:hh\\:mm\\:ss\\.fff}/{1:0.000}.", this.jpgEncodingTime, this.jpgEncodingTime.TotalSeconds / this.jpgEncodingCount);
 			this.AppendMessage(MessageType.Ok, "jpg-файлы загружены: Ok.");
 			this.StatusIncrement();
 		}

@@ -283,7 +283,7 @@ namespace LectionEncoder2
 						fileInfo.FullName);
 				}
 				if ((this.LectionUssfFileLengthTest = (this.fileLength = fileInfo.Length)
-					> Root.ApplicationSettings.UssfSettings.LengthMin) != true)
+					>= Root.ApplicationSettings.UssfSettings.LengthMin) != true)
 				{
 					throw new EncoderException(
 						"ussf-файл лекции меньше {0} байт: \"{1}\".",

@@ -166,9 +166,11 @@ namespace LectionEncoder2
 								break;
 						}
 					}
-					// The preview ends on the first slide; with no matching files, files[0] throws
-					// and the bare catch stops the thread.
-					previewBox.LoadImage( 1, files[ 0 ] );
+					// The preview ends on the first slide; with no matching files it is cleared.
+					if ( files.Length == 0 )
+						previewBox.ClearImage();
+					else
+						previewBox.LoadImage( 1, files[ 0 ] );
 				}
 			}
 			catch ( ThreadAbortException ) { }

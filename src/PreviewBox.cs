@@ -241,9 +241,14 @@ namespace LectionEncoder2
 							graphics.DrawString(FileIndex.ToString(), this.font,
 								Brushes.Black, new PointF(1, 0));
 						}
-						// The new bitmap belongs to pictureBox from here on; ClearImage is what
-						// disposes it.
+						// The new bitmap belongs to pictureBox from here on; the one it replaces
+						// is disposed, and ClearImage disposes the last one.
+						Image previous = this.pictureBox.Image;
 						this.pictureBox.Image = bitmap;
+						if (previous != null)
+						{
+							previous.Dispose();
+						}
 					}
 				}
 				else

@@ -104,13 +104,9 @@ namespace LectionEncoder2
 
 		public static Image LoadImage( string ImageName )
 		{
-			Image image = null;
-			using ( Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream( "LectionEncoder2." + ImageName ) )
-			{
-				image = Image.FromStream( stream, true, true );
-				stream.Close();
-			}
-			return image;
+			// The stream is left open, because GDI+ reads from it for as long as the image lives.
+			Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream( "LectionEncoder2." + ImageName );
+			return Image.FromStream( stream, true, true );
 		}
 	}
 }

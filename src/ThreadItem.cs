@@ -88,7 +88,7 @@ namespace LectionEncoder2
 		}
 		/// <summary>
 		/// Polls the queue once a second. An item with an empty LectionGuid ends the loop.
-		/// Exceptions other than thread abort are swallowed and the item is dropped.
+		/// An exception other than thread abort is reported on its item, which is not passed on.
 		/// </summary>
 		public void Build()
 		{
@@ -96,6 +96,7 @@ namespace LectionEncoder2
 			{
 				while (true)
 				{
+					LectionItem lectionItem = null;
 					try
 					{
 						Thread.CurrentThread.Priority = ThreadPriority.Lowest;
@@ -104,7 +105,7 @@ namespace LectionEncoder2
 						{
 							continue;
 						}
-						LectionItem lectionItem = this.Dequeue();
+						lectionItem = this.Dequeue();
 						if (lectionItem.LectionGuid == Guid.Empty)
 						{
 							break;
@@ -126,8 +127,10 @@ namespace LectionEncoder2
 					{
 						break;
 					}
-					catch
+					catch (Exception exception) when (lectionItem != null)
 					{
+						lectionItem.AppendMessage(MessageType.Error, exception.Message);
+						lectionItem.SetStatusError();
 					}
 				}
 			}
@@ -138,7 +141,8 @@ namespace LectionEncoder2
 		}
 		/// <summary>
 		/// On each pass it stops only when no build thread is still alive and its own queue is
-		/// empty, then saves the menu once and exits.
+		/// empty, then saves the menu once and exits. An item that fails is reported on, and the
+		/// loop goes on.
 		/// </summary>
 		public void Compress()
 		{
@@ -146,6 +150,7 @@ namespace LectionEncoder2
 			{
 				while (true)
 				{
+					LectionItem lectionItem = null;
 					try
 					{
 						Thread.CurrentThread.Priority = ThreadPriority.Lowest;
@@ -154,7 +159,7 @@ namespace LectionEncoder2
 						// item is done before the build threads have read their end markers.
 						if (this.Count > 0)
 						{
-							LectionItem lectionItem = this.Dequeue();
+							lectionItem = this.Dequeue();
 							// Saving runs at least at AboveNormal, or at the configured priority if
 							// that is higher.
 							Thread.CurrentThread.Priority = ((Root.ApplicationSettings.AllSettings.ThreadPriority > ThreadPriority.AboveNormal) ? Root.ApplicationSettings.AllSettings.ThreadPriority : ThreadPriority.AboveNormal);
@@ -184,12 +189,14 @@ namespace LectionEncoder2
 						this.threads.LectionTreeView.SaveMenu();
 						break;
 					}
-					catch (EncoderException)
-					{
-					}
 					catch (ThreadAbortException)
 					{
 						break;
+					}
+					catch (Exception exception) when (lectionItem != null)
+					{
+						lectionItem.AppendMessage(MessageType.Error, exception.Message);
+						lectionItem.SetStatusError();
 					}
 				}
 			}

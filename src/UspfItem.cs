@@ -301,6 +301,7 @@ namespace LectionEncoder2
 
 					#region PreBuild2 успешно
 					preBuild2Ok = true;
+					fileLength = fileInfo.Length;
 					lectionItem.AppendMessage ("Тест-файл загружен: Ok.");
 					#endregion
 				}

@@ -19,10 +19,10 @@ namespace LectionEncoder2
 			Audio = 0,
 			Video = 1,
 			/// <summary>
-			/// Mask value for a codec entry that is neither audio nor video; unchecked keeps the
-			/// cast a plain constant.
+			/// All bits set, the SDK's value for a codec entry that is neither audio nor video;
+			/// unchecked keeps the cast a plain constant.
 			/// </summary>
-			Unknown = unchecked((int)0XFFFFFF),
+			Unknown = unchecked((int)0XFFFFFFFF),
 		} // enum CodecInfoType
 
 		/// <summary>
@@ -469,9 +469,8 @@ namespace LectionEncoder2
 				}
 				#endregion Контроль ошибок
 
-				// A value of 4 bytes or less is treated as having no text to read; a lone UTF-16
-				// terminator is 2 bytes.
-				if (wmAttribute.AttributeValue.Length <= 4)
+				// A value of 2 bytes or less, a lone UTF-16 terminator, has no text to read.
+				if (wmAttribute.AttributeValue.Length <= 2)
 				{
 					return string.Empty;
 				}

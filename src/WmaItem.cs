@@ -331,7 +331,7 @@ namespace LectionEncoder2
 			}
 			// Check file length
 			if ((this.fileLengthTest =
-				(this.fileLength = fileInfo.Length) >
+				(this.fileLength = fileInfo.Length) >=
 				Root.ApplicationSettings.WmaSettings.LengthMin) != true)
 			{
 				throw new EncoderException(
@@ -452,7 +452,7 @@ namespace LectionEncoder2
 				if (this.encodeSuccess == true)
 				{
 					this.lectionItem.AppendMessage(
-						"Время перекодирования звуковой дорожки: {0:mm\\:ss\\.fff}.",
+						"Время перекодирования звуковой дорожки: {0:hh\\:mm\\:ss\\.fff}.",
 						this.wmaEncodingTime);
 					this.lectionItem.AppendMessage(
 						MessageType.Ok,

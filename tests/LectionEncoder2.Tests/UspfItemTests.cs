@@ -32,7 +32,11 @@ namespace LectionEncoder2.Tests
 		{
 			string directory = Data.Temp();
 			Program.LoadSmall(directory);
-			UspfItem uspf = Review(directory, Data.Questions(new[] { " Вопрос? ", "+Да", "Нет " }, new[] { "Второй", "Один", "+Два" })).UspfItem;
+			LectionItem item = Review(directory, Data.Questions(new[] { " Вопрос? ", "+Да", "Нет " }, new[] { "Второй", "Один", "+Два" }));
+			UspfItem uspf = item.UspfItem;
+			// The source size counts the lecture's own files and the test file.
+			Assert.Equal(Directory.GetFiles(Path.Combine(directory, "sl0012")).Sum(path => new FileInfo(path).Length)
+				+ new FileInfo(Path.Combine(directory, "test", "a12.uspf")).Length, item.LectionLength);
 
 			uspf.GetMD5Signing();
 			Directory.CreateDirectory(uspf.LectionItem.LectionDirectoryPathDestination);
