@@ -61,10 +61,8 @@ namespace LectionEncoder2
 			// ProfileIndex in the settings is a position in that list.
 			ArrayList arrayList = new ArrayList();
 			int num = 0;
-			WmaSettings wmaSettings = Root.ApplicationSettings.WmaSettings;
-			foreach (XmlNode xmlNode in wmaSettings.Profiles)
+			foreach (XmlElement profile in Root.ApplicationSettings.WmaSettings.Profiles)
 			{
-				XmlElement profile = (XmlElement)xmlNode;
 				arrayList.Add(new ProfileItem(num++, profile));
 			}
 			this.comboBox.DataSource = (ProfileItem[])arrayList.ToArray(typeof(ProfileItem));
@@ -74,9 +72,7 @@ namespace LectionEncoder2
 			this.checkBox1.Text = "ussf-меню";
 			this.checkBox1.Dock = DockStyle.Left;
 			this.checkBox1.Width = 80;
-			CheckBox checkBox = this.checkBox1;
-			UssfSettings ussfSettings = Root.ApplicationSettings.UssfSettings;
-			checkBox.Checked = ussfSettings.GenerateNew;
+			this.checkBox1.Checked = Root.ApplicationSettings.UssfSettings.GenerateNew;
 			this.checkBox1.CheckedChanged += new EventHandler(this.checkBox1_CheckedChanged);
 			this.checkBox2.Visible = false;
 			// checkBox2 only makes sense when checkBox1 is on; checkBox1_CheckedChanged keeps this
@@ -85,9 +81,7 @@ namespace LectionEncoder2
 			this.checkBox2.Text = "если есть в каталоге";
 			this.checkBox2.Dock = DockStyle.Left;
 			this.checkBox2.Width = 240;
-			CheckBox checkBox2 = this.checkBox2;
-			UssfSettings ussfSettings2 = Root.ApplicationSettings.UssfSettings;
-			checkBox2.Checked = ussfSettings2.GenerateExists;
+			this.checkBox2.Checked = Root.ApplicationSettings.UssfSettings.GenerateExists;
 			this.checkBox2.CheckedChanged += new EventHandler(this.checkBox2_CheckedChanged);
 			this.label5.Text = string.Empty;
 			this.label5.Dock = DockStyle.Left;
@@ -266,45 +260,41 @@ namespace LectionEncoder2
 		/// </summary>
 		private void button1_Click(object sender, EventArgs e)
 		{
-			string text;
-			if ((text = this.button1.Text) != null)
+			if (this.button1.Text == "Загрузить отмеченные лекции")
 			{
-				if (text == "Загрузить отмеченные лекции")
-				{
-					base.SuspendLayout();
-					this.panel1.Enabled = false;
-					this.panelSearch.Visible = false;
-					this.label1.Visible = false;
-					this.lectionTreeView.Visible = false;
-					this.splitter1.Visible = false;
-					this.panelTop.SetVisible();
-					this.directoryPathPanel3.Visible = false;
-					this.directoryPathPanel2.Visible = false;
-					this.directoryPathPanel1.Visible = false;
-					this.lectionView.Visible = true;
-					this.checkBox2.Visible = true;
-					this.checkBox1.Visible = true;
-					this.label6.Visible = true;
-					this.comboBox.Visible = true;
-					base.ResumeLayout(true);
-					this.lectionView.LectionLoad(this.lectionTreeView);
-					this.button1.Text = "Запустить отмеченные лекции";
-					this.panel1.Enabled = true;
-				}
-				else if (text == "Запустить отмеченные лекции")
-				{
-					// The preview worker in panelTop is stopped before building so it no longer
-					// runs alongside the build threads.
-					this.panelTop.ThreadAbort();
-					this.panel1.Enabled = false;
-					this.panelTop.Visible = false;
-					this.label2.Visible = false;
-					this.panel1.Visible = false;
-					this.label4.Visible = true;
-					this.panelBottom.Visible = true;
-					this.lectionView.StartBuild(this.lectionTreeView);
-					this.panel1.Enabled = true;
-				}
+				base.SuspendLayout();
+				this.panel1.Enabled = false;
+				this.panelSearch.Visible = false;
+				this.label1.Visible = false;
+				this.lectionTreeView.Visible = false;
+				this.splitter1.Visible = false;
+				this.panelTop.SetVisible();
+				this.directoryPathPanel3.Visible = false;
+				this.directoryPathPanel2.Visible = false;
+				this.directoryPathPanel1.Visible = false;
+				this.lectionView.Visible = true;
+				this.checkBox2.Visible = true;
+				this.checkBox1.Visible = true;
+				this.label6.Visible = true;
+				this.comboBox.Visible = true;
+				base.ResumeLayout(true);
+				this.lectionView.LectionLoad(this.lectionTreeView);
+				this.button1.Text = "Запустить отмеченные лекции";
+				this.panel1.Enabled = true;
+			}
+			else if (this.button1.Text == "Запустить отмеченные лекции")
+			{
+				// The preview worker in panelTop is stopped before building so it no longer
+				// runs alongside the build threads.
+				this.panelTop.ThreadAbort();
+				this.panel1.Enabled = false;
+				this.panelTop.Visible = false;
+				this.label2.Visible = false;
+				this.panel1.Visible = false;
+				this.label4.Visible = true;
+				this.panelBottom.Visible = true;
+				this.lectionView.StartBuild(this.lectionTreeView);
+				this.panel1.Enabled = true;
 			}
 			// Selects the first row so its messages appear; with an empty list nothing is
 			// selected.
