@@ -120,50 +120,43 @@ namespace LectionEncoder2
 				{
 					return;
 				}
-				string text = this.textBox.Text;
-				string str = string.Empty;
-				foreach (char c in text)
+				string numbersText = string.Empty;
+				foreach (char c in this.textBox.Text)
 				{
 					if (char.IsNumber(c))
 					{
-						str += c.ToString();
+						numbersText += c.ToString();
 					}
 					else
 					{
-						str += " ";
+						numbersText += " ";
 					}
 				}
-				str = str.Trim();
-				while (str.IndexOf("  ") > -1)
+				numbersText = numbersText.Trim();
+				while (numbersText.IndexOf("  ") > -1)
 				{
-					str = str.Replace("  ", " ");
+					numbersText = numbersText.Replace("  ", " ");
 				}
-				if (str == string.Empty)
+				if (numbersText == string.Empty)
 				{
 					throw new EncoderException("Строка поиска пуста.");
 				}
-				string[] array = str.Split(new char[]
+				ArrayList numbers = new ArrayList();
+				foreach (string numberText in numbersText.Split(' '))
 				{
-					' '
-				});
-				ArrayList arrayList = new ArrayList();
-				string[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
-				{
-					string value = array2[i];
-					int num = int.Parse(value);
-					if (num > 0 && num <= 9999)
+					int number = int.Parse(numberText);
+					if (number > 0 && number <= 9999)
 					{
-						arrayList.Add(num);
+						numbers.Add(number);
 					}
 				}
-				if (arrayList.Count == 0)
+				if (numbers.Count == 0)
 				{
 					throw new EncoderException("Нет номеров для поиска.");
 				}
 				// The text is selected so the next typing replaces it.
 				this.textBox.SelectAll();
-				this.LectionSearch((string)this.comboBox.SelectedItem, (int[])arrayList.ToArray(typeof(int)));
+				this.LectionSearch((string)this.comboBox.SelectedItem, (int[])numbers.ToArray(typeof(int)));
 			}
 			catch
 			{
