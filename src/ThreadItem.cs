@@ -18,14 +18,12 @@ namespace LectionEncoder2
 		{
 			get
 			{
-				bool result;
 				// Locks on the Thread object; after Dispose sets thread to null this getter
 				// throws.
 				lock (this.thread)
 				{
-					result = this.thread.IsAlive;
+					return this.thread.IsAlive;
 				}
-				return result;
 			}
 		}
 		public ThreadType ThreadType
@@ -39,12 +37,10 @@ namespace LectionEncoder2
 		{
 			get
 			{
-				int count;
 				lock (this.queue)
 				{
-					count = this.queue.Count;
+					return this.queue.Count;
 				}
-				return count;
 			}
 		}
 		/// <summary>
@@ -79,12 +75,10 @@ namespace LectionEncoder2
 		}
 		public LectionItem Dequeue()
 		{
-			LectionItem result;
 			lock (this.queue)
 			{
-				result = (LectionItem)this.queue.Dequeue();
+				return (LectionItem)this.queue.Dequeue();
 			}
-			return result;
 		}
 		/// <summary>
 		/// Polls the queue once a second. An item with an empty LectionGuid ends the loop.
@@ -173,12 +167,12 @@ namespace LectionEncoder2
 							GC.Collect();
 							Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 						}
-						bool flag = false;
+						bool buildAlive = false;
 						foreach (ThreadItem threadItem in this.threads)
 						{
-							flag |= (threadItem.ThreadType == ThreadType.Build && threadItem.IsAlive);
+							buildAlive |= (threadItem.ThreadType == ThreadType.Build && threadItem.IsAlive);
 						}
-						if (flag)
+						if (buildAlive)
 						{
 							continue;
 						}
