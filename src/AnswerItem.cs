@@ -33,11 +33,11 @@ namespace LectionEncoder2
 		public AnswerItem (MemoryStream memoryStream, string UspfFilePath)
 		{
 			#region Объявляем локальные переменные
-			int unitLenght;
+			int unitLength;
 			int answerLength;
 
-			byte[] lenthBytes;
-			int lenthBytesRead;
+			byte[] lengthBytes;
+			int lengthBytesRead;
 
 			byte[] answerIsTrueBytes;
 			int answerIsTrueBytesRead;
@@ -47,25 +47,25 @@ namespace LectionEncoder2
 			#endregion
 
 			#region Размер примечаий: размер данных 3 байта
-			unitLenght = 3;
+			unitLength = 3;
 
-			lenthBytes = new byte [unitLenght];
-			lenthBytesRead = memoryStream.Read (lenthBytes, 0, lenthBytes.Length);
+			lengthBytes = new byte [unitLength];
+			lengthBytesRead = memoryStream.Read (lengthBytes, 0, lengthBytes.Length);
 
-			if (lenthBytesRead != lenthBytes.Length)
+			if (lengthBytesRead != lengthBytes.Length)
 			{
 				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
 			}
 
 			// The length is decimal text, not binary; "012" gives 12 bytes of answer text.
 			// int.Parse throws on non-digits.
-			answerLength = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (lenthBytes));
+			answerLength = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (lengthBytes));
 			#endregion
 
 			#region Является ли ответ правильным: размер данных 1 байт
-			unitLenght = 1;
+			unitLength = 1;
 			
-			answerIsTrueBytes = new byte [unitLenght];
+			answerIsTrueBytes = new byte [unitLength];
 			answerIsTrueBytesRead = memoryStream.Read (answerIsTrueBytes, 0, answerIsTrueBytes.Length);
 
 			if (answerIsTrueBytesRead != answerIsTrueBytes.Length)
@@ -73,10 +73,10 @@ namespace LectionEncoder2
 				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
 			}
 			
-			int anwerIsTrueInt = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerIsTrueBytes));
+			int answerIsTrueInt = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerIsTrueBytes));
 
 			// Only the digit 1 marks a correct answer; any other digit reads as false.
-			isTrue = anwerIsTrueInt == 1;
+			isTrue = answerIsTrueInt == 1;
 			#endregion
 
 			#region Текст примечаий

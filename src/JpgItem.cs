@@ -129,9 +129,9 @@ namespace LectionEncoder2
 		//*****************************************************************************
 		public void PreBuild2()
 		{
-			string extention = Path.GetExtension(fileName);
+			string extension = Path.GetExtension(fileName);
 			// The extension test is case-sensitive, so ".JPG" is rejected.
-			if (extention != ".jpg" && extention != ".jpeg" && extention != ".png" && extention != ".tif" && extention != ".tiff" && extention != ".bmp")
+			if (extension != ".jpg" && extension != ".jpeg" && extension != ".png" && extension != ".tif" && extension != ".tiff" && extension != ".bmp")
 			{
 				if (Root.JpgFileExistsStrong)
 					throw new EncoderException("Неверное рассширение в файле: \"{0}\".", fileName);

@@ -681,7 +681,7 @@ namespace LectionEncoder2
 			EncoderParameter encoderParameter = new EncoderParameter(encoder, Root.ApplicationSettings.JpgSettings.Compression);
 			encoderParameters.Param[0] = encoderParameter;
 			StringCollection jpgErrorFileName = new StringCollection();
-			bool jpgThumbnailFalg = true;
+			bool jpgThumbnailFlag = true;
 			using (Bitmap bitmap = new Bitmap(
 					   Root.ApplicationSettings.JpgSettings.OriginalSize.Width,
 					   Root.ApplicationSettings.JpgSettings.OriginalSize.Height,
@@ -724,7 +724,7 @@ namespace LectionEncoder2
 							// The name is recorded after processing, so a file listed several
 							// times in the ussf is encoded only once.
 							if (!jpgErrorFileName.Contains(jpgFile.JpgFileName)) jpgErrorFileName.Add(jpgFile.JpgFileName);
-							if (jpgThumbnailFalg)
+							if (jpgThumbnailFlag)
 							{
 								if (jpgFile.PreBuild2Ok)
 								{
@@ -738,7 +738,7 @@ namespace LectionEncoder2
 										jpgThumbnail.LoadImageThumbnail(encoderInfo, encoderParameters);
 										jpgThumbnail.GetMD5SigningDestination();
 										this.jpgThumbnail = jpgThumbnail;
-										jpgThumbnailFalg = false;
+										jpgThumbnailFlag = false;
 									}
 								}
 							}

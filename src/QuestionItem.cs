@@ -29,10 +29,10 @@ namespace LectionEncoder2
 		public QuestionItem (MemoryStream memoryStream, string UspfFilePath)
 		{
 			#region Объявляем локальные переменные
-			int unitLenght;
+			int unitLength;
 
-			byte[] lenthBytes;
-			int lenthBytesRead;
+			byte[] lengthBytes;
+			int lengthBytesRead;
 
 			int answerCountNumber;
 			byte[] answerCountBytes;
@@ -47,18 +47,18 @@ namespace LectionEncoder2
 			#endregion
 
 			#region Размер вопроса: размер данных 3 байта
-			unitLenght = 3;
+			unitLength = 3;
 
-			lenthBytes = new byte [unitLenght];
-			lenthBytesRead = memoryStream.Read (lenthBytes, 0, lenthBytes.Length);
+			lengthBytes = new byte [unitLength];
+			lengthBytesRead = memoryStream.Read (lengthBytes, 0, lengthBytes.Length);
 
-			if (lenthBytesRead != lenthBytes.Length)
+			if (lengthBytesRead != lengthBytes.Length)
 			{
 				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
 			}
 
-			// unitLenght is reused here to hold the text length read from the header.
-			unitLenght = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (lenthBytes));
+			// unitLength is reused here to hold the text length read from the header.
+			unitLength = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (lengthBytes));
 			#endregion
 
 			#region Число вариантов ответов: размер данных 3 байта
@@ -94,7 +94,7 @@ namespace LectionEncoder2
 			#region Текст вопроса
 			// The text comes after the count field, so both headers must be read first to keep the
 			// stream aligned.
-			textBytes = new byte [unitLenght];
+			textBytes = new byte [unitLength];
 			textBytesRead = memoryStream.Read (textBytes, 0, textBytes.Length);
 
 			if (textBytesRead != textBytes.Length)

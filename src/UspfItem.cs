@@ -246,7 +246,7 @@ namespace LectionEncoder2
 					#endregion
 
 					#region Объявляем локальные переменные
-					int unitLenght;
+					int unitLength;
 
 					byte[] questionCountBytes;
 					int questionCountBytesRead;
@@ -255,8 +255,8 @@ namespace LectionEncoder2
 					#endregion
 
 					#region Число вопросов: длина данных 5 байт
-					unitLenght = 5;
-					questionCountBytes = new byte [unitLenght];
+					unitLength = 5;
+					questionCountBytes = new byte [unitLength];
 					questionCountBytesRead = memoryStream.Read (questionCountBytes, 0, questionCountBytes.Length);
 
 					if (questionCountBytesRead != questionCountBytes.Length)

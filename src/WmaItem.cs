@@ -391,7 +391,7 @@ namespace LectionEncoder2
 				sourceGroupCollection = wmEncoder.SourceGroupCollection;
 				// Create source group
 				IWMEncSourceGroup sourceGroup = sourceGroupCollection.Add("LectionEncoder2");
-				// Create aidio source
+				// Create audio source
 				IWMEncAudioSource audioSource = (IWMEncAudioSource)
 					sourceGroup.AddSource(SOURCE_TYPE.AUDIO);
 				// Set input file
