@@ -30,7 +30,7 @@ namespace LectionEncoder2
 		/// Advances the stream by exactly 4 + length bytes; any short read throws, so a truncated
 		/// record never yields a partial answer.
 		/// </summary>
-		public AnswerItem (MemoryStream memoryStream, string UspfFilePath)
+		public AnswerItem (MemoryStream memoryStream, string UspfFileName)
 		{
 			#region Объявляем локальные переменные
 			int unitLength;
@@ -54,7 +54,7 @@ namespace LectionEncoder2
 
 			if (lengthBytesRead != lengthBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 
 			// The length is decimal text, not binary; "012" gives 12 bytes of answer text.
@@ -70,7 +70,7 @@ namespace LectionEncoder2
 
 			if (answerIsTrueBytesRead != answerIsTrueBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 			
 			int answerIsTrueInt = int.Parse (Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerIsTrueBytes));
@@ -85,7 +85,7 @@ namespace LectionEncoder2
 
 			if (answerBytesRead != answerBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 			
 			answer = Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerBytes);

@@ -90,10 +90,10 @@ namespace LectionEncoder2
 							// The separator must be a comma followed by a space; "FF,D8" stays one
 							// token, fails to parse, and the default signature is kept.
 							string[] signatureString = node.Attributes[ "value" ].Value.Split( new string[] { ", " }, StringSplitOptions.RemoveEmptyEntries );
-							byte[] signatureInt = new byte[ signatureString.Length ];
+							byte[] signatureBytes = new byte[ signatureString.Length ];
 							for ( int i = 0; i < signatureString.Length; i++ )
-								signatureInt[ i ] = Byte.Parse( signatureString[ i ], NumberStyles.HexNumber );
-							signature = signatureInt; break;
+								signatureBytes[ i ] = Byte.Parse( signatureString[ i ], NumberStyles.HexNumber );
+							signature = signatureBytes; break;
 
 						case "CountMin": countMin					= Int32.Parse( node.Attributes[ "value" ].Value ); break;
 

@@ -449,7 +449,7 @@ namespace LectionEncoder2
 		{
 			string[] ussfLines = new string[0];
 			ArrayList jpgFileList = null;
-			StringCollection errorJpgFileNameList = new StringCollection();
+			StringCollection jpgFileNameList = new StringCollection();
 			long jpgFileLength = 0;
 			int jpgNotExistsCount = 0;
 			try
@@ -540,9 +540,9 @@ namespace LectionEncoder2
 					jpgFileList.Add(jpgFile);
 					// The list only tracks names already seen. Each distinct file adds its size,
 					// and its missing count, once, however many times it is listed.
-					if (!errorJpgFileNameList.Contains(jpgFile.JpgFileName))
+					if (!jpgFileNameList.Contains(jpgFile.JpgFileName))
 					{
-						errorJpgFileNameList.Add(jpgFile.JpgFileName);
+						jpgFileNameList.Add(jpgFile.JpgFileName);
 						if (jpgFile.FileLengthTest) jpgFileLength += jpgFile.FileLength;
 						if (!jpgFile.PreBuild2Ok) jpgNotExistsCount++;
 					}
@@ -640,10 +640,10 @@ namespace LectionEncoder2
 				ussfLines = null;
 				try
 				{
-					if (errorJpgFileNameList != null)
+					if (jpgFileNameList != null)
 					{
-						if (errorJpgFileNameList.Count > 0) errorJpgFileNameList.Clear();
-						errorJpgFileNameList = null;
+						if (jpgFileNameList.Count > 0) jpgFileNameList.Clear();
+						jpgFileNameList = null;
 					}
 				}
 				catch {}
@@ -680,7 +680,7 @@ namespace LectionEncoder2
 			EncoderParameters encoderParameters = new EncoderParameters(1);
 			EncoderParameter encoderParameter = new EncoderParameter(encoder, Root.ApplicationSettings.JpgSettings.Compression);
 			encoderParameters.Param[0] = encoderParameter;
-			StringCollection jpgErrorFileName = new StringCollection();
+			StringCollection jpgFileNameList = new StringCollection();
 			bool jpgThumbnailFlag = true;
 			using (Bitmap bitmap = new Bitmap(
 					   Root.ApplicationSettings.JpgSettings.OriginalSize.Width,
@@ -700,7 +700,7 @@ namespace LectionEncoder2
 					graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 					foreach (JpgItem jpgFile in this.jpgFiles)
 					{
-						if (!jpgErrorFileName.Contains(jpgFile.JpgFileName))
+						if (!jpgFileNameList.Contains(jpgFile.JpgFileName))
 						{
 							if (jpgFile.PreBuild2Ok)
 							{
@@ -723,7 +723,7 @@ namespace LectionEncoder2
 							}
 							// The name is recorded after processing, so a file listed several
 							// times in the ussf is encoded only once.
-							if (!jpgErrorFileName.Contains(jpgFile.JpgFileName)) jpgErrorFileName.Add(jpgFile.JpgFileName);
+							if (!jpgFileNameList.Contains(jpgFile.JpgFileName)) jpgFileNameList.Add(jpgFile.JpgFileName);
 							if (jpgThumbnailFlag)
 							{
 								if (jpgFile.PreBuild2Ok)
@@ -750,16 +750,16 @@ namespace LectionEncoder2
 						// a new index and its own hash pair.
 						if (jpgFilesName.Contains(jpgFile.JpgFileName))
 						{
-							JpgItem jpg1 = (JpgItem)jpgFilesName[jpgFile.JpgFileName];
-							this.timeList.Add(new TimeItem(jpg1.JpgFileIndex, jpgFile.TimeSeconds));
+							JpgItem jpgFileSameName = (JpgItem)jpgFilesName[jpgFile.JpgFileName];
+							this.timeList.Add(new TimeItem(jpgFileSameName.JpgFileIndex, jpgFile.TimeSeconds));
 						}
 						else
 						{
 							jpgFilesName.Add(jpgFile.JpgFileName, jpgFile);
 							if (jpgFilesMD5Hash.Contains(jpgFile.MD5HashDestination))
 							{
-								JpgItem jpg2 = (JpgItem)jpgFilesMD5Hash[jpgFile.MD5HashDestination];
-								this.timeList.Add(new TimeItem(jpg2.JpgFileIndex, jpgFile.TimeSeconds));
+								JpgItem jpgFileSameHash = (JpgItem)jpgFilesMD5Hash[jpgFile.MD5HashDestination];
+								this.timeList.Add(new TimeItem(jpgFileSameHash.JpgFileIndex, jpgFile.TimeSeconds));
 							}
 							else
 							{

@@ -217,16 +217,16 @@ namespace LectionEncoder2
 						lectionNode.PreBuild1();
 					}
 
-					bool tempAllOk = true;
+					bool allGray = true;
 
 					foreach (LectionNode lectionNode in treeNodeBlockLoop.Nodes)
 					{
 						// A block turns gray only when every one of its lectures was marked gray
 						// by PreBuild1.
-						tempAllOk &= (lectionNode.ForeColor == Color.Gray);
+						allGray &= (lectionNode.ForeColor == Color.Gray);
 					}
 
-					if (tempAllOk)
+					if (allGray)
 					{
 						treeNodeBlockLoop.ForeColor = Color.Gray;
 					}
@@ -258,7 +258,7 @@ namespace LectionEncoder2
 				}
 				catch {}
 			}
-		} // LectureLoad
+		} // LectionLoad
 
 		/// <summary>
 		/// Осуществляет запись меню.
@@ -384,7 +384,7 @@ namespace LectionEncoder2
 			}
 
 			MessageBox.Show("Процесс перекодирования завершен.", "LectionEncoder™ 2",MessageBoxButtons.OK, MessageBoxIcon.Information);
-		} // SaveMenu
+		} // SaveMenuCrossThread
 		#endregion Методы класса
 
 		#region Перегрузки

@@ -223,20 +223,20 @@ namespace LectionEncoder2
 							Items.Add(new LectionItem(lectionNode));
 
 					//Выщебливаю раздел, если все лекции в нем исключены
-					bool flag = true;
+					bool allDarkGray = true;
 					// A section is greyed only when every lecture in it is grey; a section with no
-					// lectures is greyed too, because the flag starts true.
+					// lectures is greyed too, because allDarkGray starts true.
 					foreach (LectionNode lectionNode in section2Node.Nodes)
-						flag &= lectionNode.ForeColor == Color.DarkGray;
+						allDarkGray &= lectionNode.ForeColor == Color.DarkGray;
 
-					if (flag)
+					if (allDarkGray)
 						section2Node.ForeColor = Color.DarkGray;
 				}
 
 			//Проверяю лекции
 			foreach (LectionItem Item in Items)
 			{
-				bool flag = false;
+				bool encodingErrorFlag = false;
 
 				try
 				{
@@ -244,20 +244,20 @@ namespace LectionEncoder2
 					// run with true. Any other exception is ignored, and the item stays in the
 					// list.
 					if (Item.Checked && Item.LectionNode.LectionPreBuild1Ok)
-						Item.PreBuild2(flag);
+						Item.PreBuild2(encodingErrorFlag);
 				}
 				//Вторая попытка, GetMD5SigningSource дало вместо, исключения неверный результат
 				catch (EncodingException)
 				{
-					flag = true;
+					encodingErrorFlag = true;
 				}
 				catch { }
 
-				if (flag)
+				if (encodingErrorFlag)
 					try
 					{
 						if (Item.Checked && Item.LectionNode.LectionPreBuild1Ok)
-							Item.PreBuild2(flag);
+							Item.PreBuild2(encodingErrorFlag);
 					}
 					catch (EncodingException)
 					{

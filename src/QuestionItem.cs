@@ -26,7 +26,7 @@ namespace LectionEncoder2
 			}
 		}
 
-		public QuestionItem (MemoryStream memoryStream, string UspfFilePath)
+		public QuestionItem (MemoryStream memoryStream, string UspfFileName)
 		{
 			#region Объявляем локальные переменные
 			int unitLength;
@@ -54,7 +54,7 @@ namespace LectionEncoder2
 
 			if (lengthBytesRead != lengthBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 
 			// unitLength is reused here to hold the text length read from the header.
@@ -68,7 +68,7 @@ namespace LectionEncoder2
 
 			if (answerCountBytesRead != answerCountBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 
 			answerCountString = Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (answerCountBytes);
@@ -78,7 +78,7 @@ namespace LectionEncoder2
 			// ten such as "035" is rejected.
 			if (answerCount % 10 != 0)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 
 			answerCount /= 10;
@@ -87,7 +87,7 @@ namespace LectionEncoder2
 			// counts.
 			if (answerCount < Root.ApplicationSettings.UspfSettings.AnswerMin || answerCount > Root.ApplicationSettings.UspfSettings.AnswerMax)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 			#endregion
 
@@ -99,7 +99,7 @@ namespace LectionEncoder2
 
 			if (textBytesRead != textBytes.Length)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 			
 			question = Root.ApplicationSettings.UssfSettings.EncodingTry.GetString (textBytes);
@@ -109,7 +109,7 @@ namespace LectionEncoder2
 
 			for (int index = 0; index < answers.Length; index++)
 			{
-				answers [index] = new AnswerItem (memoryStream, UspfFilePath);
+				answers [index] = new AnswerItem (memoryStream, UspfFileName);
 
 				if (answers [index].IsTrue)
 				{
@@ -121,7 +121,7 @@ namespace LectionEncoder2
 			// answers reject the whole file.
 			if (Root.ApplicationSettings.UspfSettings.AnswerOneStrong && trueCount != 1)
 			{
-				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFilePath);
+				throw new EncoderException ("Некорректный формат uspf-файла: \"{0}\".", UspfFileName);
 			}
 			#endregion
 		}

@@ -503,19 +503,19 @@ namespace LectionEncoder2
 		/// </summary>
 		private WMAttribute GetAttribute(string AttributeName)
 		{
-			ushort attributeIndex = 0;
+			ushort streamNumber = 0;
 			AttributeDataType type;
 			byte[] data = null;
 			ushort dataLength = 0;
 
 			unchecked
 			{
-				this.headerInfo3.GetAttributeByName(ref attributeIndex,AttributeName,out type,data,ref dataLength);
+				this.headerInfo3.GetAttributeByName(ref streamNumber,AttributeName,out type,data,ref dataLength);
 			}
 			data = new byte[dataLength];
 			unchecked
 			{
-				this.headerInfo3.GetAttributeByName(ref attributeIndex,AttributeName,out type,data,ref dataLength);
+				this.headerInfo3.GetAttributeByName(ref streamNumber,AttributeName,out type,data,ref dataLength);
 			}
 
 			return new WMAttribute(type,data);

@@ -68,10 +68,10 @@ namespace LectionEncoder2
 								case "SignatureTest": signatureTest = Boolean.Parse( node.Attributes[ "value" ].Value ); break;
 								case "Signature":
 									string[] signatureString = node.Attributes[ "value" ].Value.Split( new string[] { ", " }, StringSplitOptions.RemoveEmptyEntries );
-									byte[] signatureInt = new byte[ signatureString.Length ];
+									byte[] signatureBytes = new byte[ signatureString.Length ];
 									for ( int i = 0; i < signatureString.Length; i++ )
-										signatureInt[ i ] = Byte.Parse( signatureString[ i ], NumberStyles.HexNumber );
-									signature = signatureInt;
+										signatureBytes[ i ] = Byte.Parse( signatureString[ i ], NumberStyles.HexNumber );
+									signature = signatureBytes;
 									break;
 								case "DurationMin": durationMin = TimeSpan.Parse( node.Attributes[ "value" ].Value ); break;
 								case "DurationMax": durationMax = TimeSpan.Parse( node.Attributes[ "value" ].Value ); break;
