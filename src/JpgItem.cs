@@ -193,7 +193,7 @@ namespace LectionEncoder2
 		public void LoadImage
 		(
 			Graphics g, 
-			Bitmap jpgImage3, 
+			Bitmap jpgImageDestination, 
 			ImageCodecInfo JpgImageCodecInfo, 
 			EncoderParameters JpgEncoderParameters
 		)
@@ -204,8 +204,8 @@ namespace LectionEncoder2
 			{
 				using (MemoryStream memoryStreamSource = new MemoryStream(imageSource))
 				{
-					// The caller's Graphics must draw onto jpgImage3. That bitmap is what gets
-					// encoded, so jpgImage3 has to match OriginalSize.
+					// The caller's Graphics must draw onto jpgImageDestination. That bitmap is what
+					// gets encoded, so it has to match OriginalSize.
 					using (Bitmap jpgImage = (Bitmap)Image.FromStream(memoryStreamSource, true, true))
 					{
 						if (jpgImage.Width < Root.ApplicationSettings.JpgSettings.MinimumSize.Width ||
@@ -218,18 +218,18 @@ namespace LectionEncoder2
 							);
 
 						//Делаю обязательным
-						Bitmap jpgImage2 = jpgImage.Size == Root.ApplicationSettings.JpgSettings.OriginalSize ? jpgImage : new Bitmap(jpgImage, Root.ApplicationSettings.JpgSettings.OriginalSize);
+						Bitmap jpgImageOriginalSize = jpgImage.Size == Root.ApplicationSettings.JpgSettings.OriginalSize ? jpgImage : new Bitmap(jpgImage, Root.ApplicationSettings.JpgSettings.OriginalSize);
 						try
 						{
 							g.DrawImage
 								(
-									jpgImage2,
+									jpgImageOriginalSize,
 									new Rectangle(new Point(0, 0), Root.ApplicationSettings.JpgSettings.OriginalSize)
 								);
 
 							using (MemoryStream memoryStreamDestination = new MemoryStream())
 							{
-								jpgImage3.Save(memoryStreamDestination, JpgImageCodecInfo, JpgEncoderParameters);
+								jpgImageDestination.Save(memoryStreamDestination, JpgImageCodecInfo, JpgEncoderParameters);
 								imageDestination = memoryStreamDestination.ToArray();
 								// The encoded bytes are changed at a fixed offset after saving, so
 								// the hash of the output differs from the encoder's raw output.
@@ -238,8 +238,8 @@ namespace LectionEncoder2
 						}
 						finally
 						{
-							if (!object.ReferenceEquals(jpgImage2, jpgImage))
-								jpgImage2.Dispose();
+							if (!object.ReferenceEquals(jpgImageOriginalSize, jpgImage))
+								jpgImageOriginalSize.Dispose();
 						}
 					}
 				}
@@ -272,10 +272,10 @@ namespace LectionEncoder2
 			byte[] imageDestination = new byte[0];
 
 			ImageCodecInfo jpgImageCodecInfo = GetEncoderInfo("image/jpeg");
-			System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
+			System.Drawing.Imaging.Encoder encoder = System.Drawing.Imaging.Encoder.Quality;
 			EncoderParameters jpgEncoderParameters = new EncoderParameters(1);
-			EncoderParameter myEncoderParameter = new EncoderParameter(myEncoder, Root.ApplicationSettings.JpgSettings.Compression);
-			jpgEncoderParameters.Param[0] = myEncoderParameter;
+			EncoderParameter encoderParameter = new EncoderParameter(encoder, Root.ApplicationSettings.JpgSettings.Compression);
+			jpgEncoderParameters.Param[0] = encoderParameter;
 
 			using (Bitmap bitmap = (Bitmap)Image.FromFile(FilePath, true))
 			{
@@ -289,14 +289,14 @@ namespace LectionEncoder2
 					);
 
 				//Делаю обязательным
-				Bitmap bitmap2 = bitmap.Size == Root.ApplicationSettings.JpgSettings.OriginalSize ? bitmap : new Bitmap(bitmap, Root.ApplicationSettings.JpgSettings.OriginalSize);
+				Bitmap bitmapOriginalSize = bitmap.Size == Root.ApplicationSettings.JpgSettings.OriginalSize ? bitmap : new Bitmap(bitmap, Root.ApplicationSettings.JpgSettings.OriginalSize);
 				try
 				{
-					using (Bitmap bitmap3 = new Bitmap(Root.ApplicationSettings.JpgSettings.OriginalSize.Width, Root.ApplicationSettings.JpgSettings.OriginalSize.Height, PixelFormat.Format24bppRgb))
+					using (Bitmap bitmapDestination = new Bitmap(Root.ApplicationSettings.JpgSettings.OriginalSize.Width, Root.ApplicationSettings.JpgSettings.OriginalSize.Height, PixelFormat.Format24bppRgb))
 					{
-						bitmap3.SetResolution(Root.ApplicationSettings.JpgSettings.ResolutionDpi, Root.ApplicationSettings.JpgSettings.ResolutionDpi);
+						bitmapDestination.SetResolution(Root.ApplicationSettings.JpgSettings.ResolutionDpi, Root.ApplicationSettings.JpgSettings.ResolutionDpi);
 
-						using (Graphics g = Graphics.FromImage(bitmap3))
+						using (Graphics g = Graphics.FromImage(bitmapDestination))
 						{
 							g.CompositingMode = CompositingMode.SourceCopy;
 							g.CompositingQuality = CompositingQuality.HighQuality;
@@ -304,13 +304,13 @@ namespace LectionEncoder2
 							g.PixelOffsetMode = PixelOffsetMode.HighQuality;
 							g.SmoothingMode = SmoothingMode.HighQuality;
 
-							g.DrawImage(bitmap2, new Rectangle(new Point(0, 0), Root.ApplicationSettings.JpgSettings.OriginalSize));
+							g.DrawImage(bitmapOriginalSize, new Rectangle(new Point(0, 0), Root.ApplicationSettings.JpgSettings.OriginalSize));
 						}
 						if (Root.ApplicationSettings.JpgSettings.SoftwareUsed)
-							bitmap3.SetPropertyItem(Root.PropertyTagSoftwareUsed);
+							bitmapDestination.SetPropertyItem(Root.PropertyTagSoftwareUsed);
 						using (MemoryStream memoryStreamDestination = new MemoryStream())
 						{
-							bitmap3.Save(memoryStreamDestination, jpgImageCodecInfo, jpgEncoderParameters);
+							bitmapDestination.Save(memoryStreamDestination, jpgImageCodecInfo, jpgEncoderParameters);
 							imageDestination = memoryStreamDestination.ToArray();
 							imageDestination[71] = 0;
 						}
@@ -318,8 +318,8 @@ namespace LectionEncoder2
 				}
 				finally
 				{
-					if (!object.ReferenceEquals(bitmap2, bitmap))
-						bitmap2.Dispose();
+					if (!object.ReferenceEquals(bitmapOriginalSize, bitmap))
+						bitmapOriginalSize.Dispose();
 				}
 			}
 
@@ -447,15 +447,15 @@ namespace LectionEncoder2
 				// The crop takes a quarter of the source's height from the top and an eighth of its
 				// width from each side, and then stretches the rest to the full size. Example: at
 				// 800x600 it takes x=100, y=150, w=600, h=450.
-				float leftMarginTotal = bitmapFrom.Height / 4f;
-				float rightMarginTotal = bitmapFrom.Width / 8f;
+				float topMargin = bitmapFrom.Height / 4f;
+				float sideMargin = bitmapFrom.Width / 8f;
 
 				RectangleF rectangleFrom = new RectangleF
 				(
-					rightMarginTotal,
-					leftMarginTotal,
-					bitmapFrom.Width - rightMarginTotal * 2,
-					bitmapFrom.Height - leftMarginTotal
+					sideMargin,
+					topMargin,
+					bitmapFrom.Width - sideMargin * 2,
+					bitmapFrom.Height - topMargin
 				);
 
 				RectangleF rectangleTo = new RectangleF

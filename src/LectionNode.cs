@@ -175,48 +175,48 @@ namespace LectionEncoder2
 		//======================================================================
 		//
 		public LectionNode(
-			String value0,
-			String value1,
+			String LectionName,
+			String UssfFilePath,
 			Boolean LectionTestDirectoryExists)
 		{
 			this.lectionTestDirectoryExists = LectionTestDirectoryExists;
 			this.ForeColor = Color.DarkBlue;
 			// Отладка
-			value0 = value0.Replace(". (", " (");
-			value0 = value0.Replace("( ", "(");
-			value0 = value0.Replace("( ", "(");
-			value0 = value0.Replace("(СЛ.", "(");
-			value0 = value0.Replace("(SL.", "(");
-			value0 = value0.Replace("(ТД.", "(");
-			value0 = value0.Replace("(TD.", "(");
-			value0 = value0.Replace("(СТ.", "(");
-			value0 = value0.Replace("(ST.", "(");
-			value0 = value0.Replace("(СЛ", "(");
-			value0 = value0.Replace("(SL", "(");
-			value0 = value0.Replace("(ТД", "(");
-			value0 = value0.Replace("(TD", "(");
-			value0 = value0.Replace("(СТ", "(");
-			value0 = value0.Replace("(ST", "(");
-			value0 = value0.Replace("( ", "(");
-			value0 = value0.Replace("( ", "(");
+			LectionName = LectionName.Replace(". (", " (");
+			LectionName = LectionName.Replace("( ", "(");
+			LectionName = LectionName.Replace("( ", "(");
+			LectionName = LectionName.Replace("(СЛ.", "(");
+			LectionName = LectionName.Replace("(SL.", "(");
+			LectionName = LectionName.Replace("(ТД.", "(");
+			LectionName = LectionName.Replace("(TD.", "(");
+			LectionName = LectionName.Replace("(СТ.", "(");
+			LectionName = LectionName.Replace("(ST.", "(");
+			LectionName = LectionName.Replace("(СЛ", "(");
+			LectionName = LectionName.Replace("(SL", "(");
+			LectionName = LectionName.Replace("(ТД", "(");
+			LectionName = LectionName.Replace("(TD", "(");
+			LectionName = LectionName.Replace("(СТ", "(");
+			LectionName = LectionName.Replace("(ST", "(");
+			LectionName = LectionName.Replace("( ", "(");
+			LectionName = LectionName.Replace("( ", "(");
 			// Longer numbers are tried first. Each pattern removes only the text of its first
 			// match, and any other copies of that exact text.
-			value0 = this.RegexReplace(value0, @"\([0-9][0-9][0-9][0-9][0-9]\)");
-			value0 = this.RegexReplace(value0, @"\([0-9][0-9][0-9][0-9]\)");
-			value0 = this.RegexReplace(value0, @"\([0-9][0-9][0-9]\)");
+			LectionName = this.RegexReplace(LectionName, @"\([0-9][0-9][0-9][0-9][0-9]\)");
+			LectionName = this.RegexReplace(LectionName, @"\([0-9][0-9][0-9][0-9]\)");
+			LectionName = this.RegexReplace(LectionName, @"\([0-9][0-9][0-9]\)");
 			// Together these leave exactly one space after every dot, e.g. "1.Intro" and "1.
 			// Intro" both become "1. Intro". Trim then drops the space after a final dot.
-			value0 = value0.Replace(". ", ".");
-			value0 = value0.Replace(".", ". ");
-			value0 = value0.Trim();
+			LectionName = LectionName.Replace(". ", ".");
+			LectionName = LectionName.Replace(".", ". ");
+			LectionName = LectionName.Trim();
 			// Описание
-			this.Text = value0;
-			// value1 is the ussf file path, e.g. ".../L0012/x.ussf" gives directory "L0012" and
-			// file "x.ussf".
+			this.Text = LectionName;
+			// The ussf file path, e.g. ".../L0012/x.ussf", gives directory "L0012" and file
+			// "x.ussf".
 			this.lectionDirectoryName = Path.GetFileName(
-				Path.GetDirectoryName(value1));
+				Path.GetDirectoryName(UssfFilePath));
 			this.lectionUssfFileName = Path.GetFileName(
-				value1);
+				UssfFilePath);
 			// Выранимая цифровая часть
 			String valueFilter = String.Empty;
 			// All digits in the directory name are joined, even when they are not adjacent, e.g.
@@ -232,7 +232,7 @@ namespace LectionEncoder2
 			{
 				throw new EncoderException(
 					"Номер лекции не опознан: \"{0}\".",
-					value1);
+					UssfFilePath);
 			}
 			this.lectionNumber = Int32.Parse(valueFilter);
 			// The number must be 1..9999 so that it fits the four-digit file names.
@@ -241,21 +241,21 @@ namespace LectionEncoder2
 			{
 				throw new EncoderException(
 					"Номер лекции находится вне диапазона: \"{0}\".",
-					value1);
+					UssfFilePath);
 			}
 		}
 		//======================================================================
 		// RegexReplace(String)
 		//======================================================================
 		//
-		private String RegexReplace(String value0, String Format)
+		private String RegexReplace(String Value, String Pattern)
 		{
-			Match match = Regex.Match(value0, Format);
+			Match match = Regex.Match(Value, Pattern);
 			if (match.Success == true)
 			{
-				value0 = value0.Replace(match.Value, String.Empty);
+				Value = Value.Replace(match.Value, String.Empty);
 			}
-			return value0;
+			return Value;
 		}
 		//======================================================================
 		// PreBuild1()
