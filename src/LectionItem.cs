@@ -85,9 +85,7 @@ namespace LectionEncoder2
 		{
 			get
 			{
-				MessageItem[] res;
-				lock (this.messages) res = (MessageItem[])this.messages.ToArray(typeof(MessageItem));
-				return res;
+				lock (this.messages) return (MessageItem[])this.messages.ToArray(typeof(MessageItem));
 			}
 		}
 

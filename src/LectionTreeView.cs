@@ -307,12 +307,10 @@ namespace LectionEncoder2
 								tempDir,
 								tempUssf);
 
-							UssfSettings ussfSettings = Root.ApplicationSettings.UssfSettings;
-
 							// With GenerateExists set, a lecture is listed only if its .7z archive
 							// exists in Directory7z. A block whose lectures are all missing is
 							// then left out entirely.
-							if (ussfSettings.GenerateExists)
+							if (Root.ApplicationSettings.UssfSettings.GenerateExists)
 							{
 								string temp7z = string.Format(
 									"{0}{1:0000}.7z",

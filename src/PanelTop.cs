@@ -80,10 +80,8 @@ namespace LectionEncoder2
 
 		public TreeNode Dequeue()
 		{
-			TreeNode node;
 			lock ( queue )
-				node = ( TreeNode )queue.Dequeue();
-			return node;
+				return ( TreeNode )queue.Dequeue();
 		}
 
 		public void ThreadAbort()

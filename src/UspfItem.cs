@@ -128,7 +128,6 @@ namespace LectionEncoder2
 			
 			string fileNameWithoutExtension;
 			string fileNameNumberString;
-			char fileNameWithoutExtensionChar;
 			int fileNameNumberInt;
 
 			// The wildcard also matches names where the number is only a suffix of a longer one,
@@ -146,11 +145,9 @@ namespace LectionEncoder2
 					// result as a number.
 					foreach (char charOfFile in fileNameWithoutExtension)
 					{
-						fileNameWithoutExtensionChar = charOfFile;
-						
-						if (char.IsNumber (fileNameWithoutExtensionChar))
+						if (char.IsNumber (charOfFile))
 						{
-							fileNameNumberString += fileNameWithoutExtensionChar.ToString ();
+							fileNameNumberString += charOfFile.ToString ();
 						}
 					}
 
@@ -412,7 +409,7 @@ namespace LectionEncoder2
 						questionXmlNode.AppendChild (questionAnswersXmlNode);
 					}
 
-					questionsXmlNode.AppendChild (questionXmlNode as XmlNode);
+					questionsXmlNode.AppendChild (questionXmlNode);
 				}
 				#endregion
 

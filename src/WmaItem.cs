@@ -399,7 +399,7 @@ namespace LectionEncoder2
 					String.Empty, String.Empty);
 				audioSource.MarkIn = 0;
 				// MarkOut is in milliseconds, e.g. 5400 s → 5,400,000.
-				audioSource.MarkOut = (int) this.DurationSeconds * 1000;
+				audioSource.MarkOut = this.DurationSeconds * 1000;
 				// Set file out 
 				IWMEncFile file = wmEncoder.File;
 				file.LocalFileName = this.WmaFilePathTemp;
