@@ -22,12 +22,12 @@ namespace LectionEncoder2
 		private Label label5 = new Label();
 		private ComboBox comboBox = new ComboBox();
 		private Label label6 = new Label();
-		private CheckBox checkBox1 = new CheckBox();
-		private CheckBox checkBox2 = new CheckBox();
+		private CheckBox checkBoxGenerateNew = new CheckBox();
+		private CheckBox checkBoxGenerateExists = new CheckBox();
 		private Panel panel1 = new Panel();
-		private DirectoryPathPanel directoryPathPanel1 = new DirectoryPathPanel("WME(temp)");
-		private DirectoryPathPanel directoryPathPanel2 = new DirectoryPathPanel("Назначение");
-		private DirectoryPathPanel directoryPathPanel3 = new DirectoryPathPanel("Назначение(7z)");
+		private DirectoryPathPanel directoryPathPanelWMETemp = new DirectoryPathPanel("WME(temp)");
+		private DirectoryPathPanel directoryPathPanelDestination = new DirectoryPathPanel("Назначение");
+		private DirectoryPathPanel directoryPathPanel7z = new DirectoryPathPanel("Назначение(7z)");
 		private Label label3 = new Label();
 		private LectionView lectionView = new LectionView();
 		private Label label4 = new Label();
@@ -68,21 +68,21 @@ namespace LectionEncoder2
 			this.comboBox.DataSource = (ProfileItem[])arrayList.ToArray(typeof(ProfileItem));
 			this.comboBox.ValueMember = "Index";
 			this.comboBox.DisplayMember = "Description";
-			this.checkBox1.Visible = false;
-			this.checkBox1.Text = "ussf-меню";
-			this.checkBox1.Dock = DockStyle.Left;
-			this.checkBox1.Width = 80;
-			this.checkBox1.Checked = Root.ApplicationSettings.UssfSettings.GenerateNew;
-			this.checkBox1.CheckedChanged += new EventHandler(this.checkBox1_CheckedChanged);
-			this.checkBox2.Visible = false;
-			// checkBox2 only makes sense when checkBox1 is on; checkBox1_CheckedChanged keeps this
-			// in step later.
-			this.checkBox2.Enabled = this.checkBox1.Checked;
-			this.checkBox2.Text = "если есть в каталоге";
-			this.checkBox2.Dock = DockStyle.Left;
-			this.checkBox2.Width = 240;
-			this.checkBox2.Checked = Root.ApplicationSettings.UssfSettings.GenerateExists;
-			this.checkBox2.CheckedChanged += new EventHandler(this.checkBox2_CheckedChanged);
+			this.checkBoxGenerateNew.Visible = false;
+			this.checkBoxGenerateNew.Text = "ussf-меню";
+			this.checkBoxGenerateNew.Dock = DockStyle.Left;
+			this.checkBoxGenerateNew.Width = 80;
+			this.checkBoxGenerateNew.Checked = Root.ApplicationSettings.UssfSettings.GenerateNew;
+			this.checkBoxGenerateNew.CheckedChanged += new EventHandler(this.checkBoxGenerateNew_CheckedChanged);
+			this.checkBoxGenerateExists.Visible = false;
+			// checkBoxGenerateExists only makes sense when checkBoxGenerateNew is on;
+			// checkBoxGenerateNew_CheckedChanged keeps this in step later.
+			this.checkBoxGenerateExists.Enabled = this.checkBoxGenerateNew.Checked;
+			this.checkBoxGenerateExists.Text = "если есть в каталоге";
+			this.checkBoxGenerateExists.Dock = DockStyle.Left;
+			this.checkBoxGenerateExists.Width = 240;
+			this.checkBoxGenerateExists.Checked = Root.ApplicationSettings.UssfSettings.GenerateExists;
+			this.checkBoxGenerateExists.CheckedChanged += new EventHandler(this.checkBoxGenerateExists_CheckedChanged);
 			this.label5.Text = string.Empty;
 			this.label5.Dock = DockStyle.Left;
 			this.label5.Width = 4;
@@ -96,25 +96,25 @@ namespace LectionEncoder2
 			this.panel1.Height = 22;
 			this.panel1.Dock = DockStyle.Top;
 			// Controls docked to the left are laid out from the end of the array, so button1 sits
-			// leftmost and checkBox2 rightmost.
+			// leftmost and checkBoxGenerateExists rightmost.
 			this.panel1.Controls.AddRange(new Control[]
 			{
-				this.checkBox2,
-				this.checkBox1,
+				this.checkBoxGenerateExists,
+				this.checkBoxGenerateNew,
 				this.label6,
 				this.comboBox,
 				this.label5,
 				this.button1
 			});
-			this.directoryPathPanel1.Enabled = false;
-			this.directoryPathPanel1.DirectoryPath = Root.ApplicationSettings.DirectoryWMETemp;
-			this.directoryPathPanel1.DirectorySelect += new EventHandler(this.directoryPathPanel1_DirectorySelect);
-			this.directoryPathPanel2.Enabled = false;
-			this.directoryPathPanel2.DirectoryPath = Root.ApplicationSettings.DirectoryDestination;
-			this.directoryPathPanel2.DirectorySelect += new EventHandler(this.directoryPathPanel2_DirectorySelect);
-			this.directoryPathPanel3.Enabled = false;
-			this.directoryPathPanel3.DirectoryPath = Root.ApplicationSettings.Directory7z;
-			this.directoryPathPanel3.DirectorySelect += new EventHandler(this.directoryPathPanel3_DirectorySelect);
+			this.directoryPathPanelWMETemp.Enabled = false;
+			this.directoryPathPanelWMETemp.DirectoryPath = Root.ApplicationSettings.DirectoryWMETemp;
+			this.directoryPathPanelWMETemp.DirectorySelect += new EventHandler(this.directoryPathPanelWMETemp_DirectorySelect);
+			this.directoryPathPanelDestination.Enabled = false;
+			this.directoryPathPanelDestination.DirectoryPath = Root.ApplicationSettings.DirectoryDestination;
+			this.directoryPathPanelDestination.DirectorySelect += new EventHandler(this.directoryPathPanelDestination_DirectorySelect);
+			this.directoryPathPanel7z.Enabled = false;
+			this.directoryPathPanel7z.DirectoryPath = Root.ApplicationSettings.Directory7z;
+			this.directoryPathPanel7z.DirectorySelect += new EventHandler(this.directoryPathPanel7z_DirectorySelect);
 			this.label3.Text = string.Empty;
 			this.label3.Height = 4;
 			this.label3.Dock = DockStyle.Top;
@@ -134,9 +134,9 @@ namespace LectionEncoder2
 				this.lectionView,
 				this.label4,
 				this.panelBottom,
-				this.directoryPathPanel3,
-				this.directoryPathPanel2,
-				this.directoryPathPanel1,
+				this.directoryPathPanel7z,
+				this.directoryPathPanelDestination,
+				this.directoryPathPanelWMETemp,
 				this.label3,
 				this.panel1,
 				this.label2,
@@ -148,32 +148,32 @@ namespace LectionEncoder2
 			});
 			base.ResumeLayout(false);
 		}
-		private void checkBox1_CheckedChanged(object sender, EventArgs e)
+		private void checkBoxGenerateNew_CheckedChanged(object sender, EventArgs e)
 		{
-			this.checkBox2.Enabled = this.checkBox1.Checked;
-			// Turning checkBox1 off also clears checkBox2, which in turn clears GenerateExists
-			// through its handler.
-			if (!this.checkBox1.Checked)
+			this.checkBoxGenerateExists.Enabled = this.checkBoxGenerateNew.Checked;
+			// Turning checkBoxGenerateNew off also clears checkBoxGenerateExists, which in turn
+			// clears GenerateExists through its handler.
+			if (!this.checkBoxGenerateNew.Checked)
 			{
-				this.checkBox2.Checked = false;
+				this.checkBoxGenerateExists.Checked = false;
 			}
-			Root.ApplicationSettings.GenerateNew = this.checkBox1.Checked;
+			Root.ApplicationSettings.GenerateNew = this.checkBoxGenerateNew.Checked;
 		}
-		private void checkBox2_CheckedChanged(object sender, EventArgs e)
+		private void checkBoxGenerateExists_CheckedChanged(object sender, EventArgs e)
 		{
-			Root.ApplicationSettings.GenerateExists = this.checkBox2.Checked;
+			Root.ApplicationSettings.GenerateExists = this.checkBoxGenerateExists.Checked;
 		}
-		private void directoryPathPanel1_DirectorySelect(object sender, EventArgs e)
+		private void directoryPathPanelWMETemp_DirectorySelect(object sender, EventArgs e)
 		{
-			Root.ApplicationSettings.DirectoryWMETemp = this.directoryPathPanel1.DirectoryPath;
+			Root.ApplicationSettings.DirectoryWMETemp = this.directoryPathPanelWMETemp.DirectoryPath;
 		}
-		private void directoryPathPanel2_DirectorySelect(object sender, EventArgs e)
+		private void directoryPathPanelDestination_DirectorySelect(object sender, EventArgs e)
 		{
-			Root.ApplicationSettings.DirectoryDestination = this.directoryPathPanel2.DirectoryPath;
+			Root.ApplicationSettings.DirectoryDestination = this.directoryPathPanelDestination.DirectoryPath;
 		}
-		private void directoryPathPanel3_DirectorySelect(object sender, EventArgs e)
+		private void directoryPathPanel7z_DirectorySelect(object sender, EventArgs e)
 		{
-			Root.ApplicationSettings.Directory7z = this.directoryPathPanel3.DirectoryPath;
+			Root.ApplicationSettings.Directory7z = this.directoryPathPanel7z.DirectoryPath;
 		}
 		/// <summary>
 		/// Keeps the window style of the 7z process in line with the form: hidden while minimized,
@@ -216,9 +216,9 @@ namespace LectionEncoder2
 			}
 			this.panelTop.Enabled = true;
 			this.panel1.Enabled = true;
-			this.directoryPathPanel1.Enabled = true;
-			this.directoryPathPanel2.Enabled = true;
-			this.directoryPathPanel3.Enabled = true;
+			this.directoryPathPanelWMETemp.Enabled = true;
+			this.directoryPathPanelDestination.Enabled = true;
+			this.directoryPathPanel7z.Enabled = true;
 			this.lectionTreeView.Focus();
 			this.lectionTreeView.SelectedNode = this.lectionTreeView.Nodes[0];
 		}
@@ -269,12 +269,12 @@ namespace LectionEncoder2
 				this.lectionTreeView.Visible = false;
 				this.splitter1.Visible = false;
 				this.panelTop.SetVisible();
-				this.directoryPathPanel3.Visible = false;
-				this.directoryPathPanel2.Visible = false;
-				this.directoryPathPanel1.Visible = false;
+				this.directoryPathPanel7z.Visible = false;
+				this.directoryPathPanelDestination.Visible = false;
+				this.directoryPathPanelWMETemp.Visible = false;
 				this.lectionView.Visible = true;
-				this.checkBox2.Visible = true;
-				this.checkBox1.Visible = true;
+				this.checkBoxGenerateExists.Visible = true;
+				this.checkBoxGenerateNew.Visible = true;
 				this.label6.Visible = true;
 				this.comboBox.Visible = true;
 				base.ResumeLayout(true);

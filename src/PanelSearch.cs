@@ -11,11 +11,11 @@ namespace LectionEncoder2
 	{
 		public event LectionLoadHandler LectionLoad;
 		public event LectionSearchHandler LectionSearch;
-		private Button button1 = new Button(64, "Каталог");
+		private Button buttonOpen = new Button(64, "Каталог");
 		private Label label1 = new Label();
 		private ComboBox comboBox = new ComboBox();
 		private Label label2 = new Label();
-		private Button button2 = new Button(64, "Найти");
+		private Button buttonSearch = new Button(64, "Найти");
 		private Label label3 = new Label();
 		private TextBox textBox = new TextBox();
 		private OpenFileDialog openFileDialog = new OpenFileDialog();
@@ -24,8 +24,8 @@ namespace LectionEncoder2
 			base.SuspendLayout();
 			base.Dock = DockStyle.Top;
 			base.Height = 22;
-			this.button1.Dock = DockStyle.Left;
-			this.button1.Click += new EventHandler(this.button1_Click);
+			this.buttonOpen.Dock = DockStyle.Left;
+			this.buttonOpen.Click += new EventHandler(this.buttonOpen_Click);
 			this.openFileDialog.DefaultExt = "ussf";
 			this.openFileDialog.Filter = "Меню слайд-лекций (*.ussf)|*.ussf|Все файлы|*.*";
 			this.openFileDialog.Title = "Открыть меню слайд-лекций";
@@ -46,9 +46,9 @@ namespace LectionEncoder2
 			this.label2.Text = string.Empty;
 			this.label2.Dock = DockStyle.Left;
 			this.label2.Width = 4;
-			this.button2.Enabled = false;
-			this.button2.Dock = DockStyle.Left;
-			this.button2.Click += new EventHandler(this.button2_Click);
+			this.buttonSearch.Enabled = false;
+			this.buttonSearch.Dock = DockStyle.Left;
+			this.buttonSearch.Click += new EventHandler(this.buttonSearch_Click);
 			this.label3.Text = string.Empty;
 			this.label3.Dock = DockStyle.Left;
 			this.label3.Width = 4;
@@ -67,23 +67,23 @@ namespace LectionEncoder2
 			{
 				this.textBox,
 				this.label3,
-				this.button2,
+				this.buttonSearch,
 				this.label2,
 				this.comboBox,
 				this.label1,
-				this.button1
+				this.buttonOpen
 			});
 			base.ResumeLayout(false);
 		}
 		private void textBox_TextChanged(object sender, EventArgs e)
 		{
-			this.button2.Enabled = (this.textBox.TextLength > 0);
+			this.buttonSearch.Enabled = (this.textBox.TextLength > 0);
 		}
 		private void textBox_KeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyData == Keys.Return)
 			{
-				this.button2_Click(sender, EventArgs.Empty);
+				this.buttonSearch_Click(sender, EventArgs.Empty);
 			}
 		}
 		/// <summary>
@@ -93,7 +93,7 @@ namespace LectionEncoder2
 		{
 			this.comboBox.SelectedIndex = 0;
 		}
-		private void button1_Click(object sender, EventArgs e)
+		private void buttonOpen_Click(object sender, EventArgs e)
 		{
 			if (this.openFileDialog.ShowDialog() != DialogResult.OK)
 			{
@@ -112,7 +112,7 @@ namespace LectionEncoder2
 		/// and 300. Numbers outside 1..9999 are dropped. Any error, including an empty result or a
 		/// number too large for int, only clears the text box.
 		/// </summary>
-		private void button2_Click(object sender, EventArgs e)
+		private void buttonSearch_Click(object sender, EventArgs e)
 		{
 			try
 			{

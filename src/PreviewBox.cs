@@ -26,8 +26,8 @@ namespace LectionEncoder2
 		/// The three buttons choose how many slides the preview shows: 1, 3 or 5, stored in
 		/// imageCount by the CheckedChanged handlers.
 		/// </summary>
-		private RadioButton radioButton2 = new RadioButton();
 		private RadioButton radioButton3 = new RadioButton();
+		private RadioButton radioButton5 = new RadioButton();
 		// Метка номера слайда
 		private Label label = new Label();
 		// Изображение слайда
@@ -48,19 +48,19 @@ namespace LectionEncoder2
 			this.radioButton1.CheckedChanged +=
 				new EventHandler(radioButton1_CheckedChanged);
 			// Размер 03
-			this.radioButton2.TabIndex = 2;
-			this.radioButton2.Text = "3";
-			this.radioButton2.Width = 48;
-			this.radioButton2.Dock = DockStyle.Left;
-			this.radioButton2.CheckedChanged +=
-				new EventHandler(radioButton2_CheckedChanged);
-			// Размер 05
-			this.radioButton3.TabIndex = 3;
-			this.radioButton3.Text = "5";
+			this.radioButton3.TabIndex = 2;
+			this.radioButton3.Text = "3";
 			this.radioButton3.Width = 48;
 			this.radioButton3.Dock = DockStyle.Left;
 			this.radioButton3.CheckedChanged +=
 				new EventHandler(radioButton3_CheckedChanged);
+			// Размер 05
+			this.radioButton5.TabIndex = 3;
+			this.radioButton5.Text = "5";
+			this.radioButton5.Width = 48;
+			this.radioButton5.Dock = DockStyle.Left;
+			this.radioButton5.CheckedChanged +=
+				new EventHandler(radioButton5_CheckedChanged);
 			//
 			switch (Root.ApplicationSettings.JpgSettings.ShowSlides)
 			{
@@ -74,12 +74,12 @@ namespace LectionEncoder2
 				break;
 				case 3:
 				{
-					this.radioButton2.Checked = true;
+					this.radioButton3.Checked = true;
 				}
 				break;
 				case 5:
 				{
-					this.radioButton3.Checked = true;
+					this.radioButton5.Checked = true;
 				}
 				break;
 				default:
@@ -106,8 +106,8 @@ namespace LectionEncoder2
 			this.groupBox.Controls.AddRange(new Control[]
 			{
 				this.label,
+				this.radioButton5,
 				this.radioButton3,
-				this.radioButton2,
 				this.radioButton1
 			});
 			//
@@ -171,21 +171,21 @@ namespace LectionEncoder2
 			}
 		}
 		//======================================================================
-		// RadioButton2_CheckedChanged(Object, EventArgs)
-		//======================================================================
-		private void radioButton2_CheckedChanged(Object sender, EventArgs e)
-		{
-			if (this.radioButton2.Checked)
-			{
-				this.imageCount = 3;
-			}
-		}
-		//======================================================================
 		// RadioButton3_CheckedChanged(Object, EventArgs)
 		//======================================================================
 		private void radioButton3_CheckedChanged(Object sender, EventArgs e)
 		{
 			if (this.radioButton3.Checked)
+			{
+				this.imageCount = 3;
+			}
+		}
+		//======================================================================
+		// RadioButton5_CheckedChanged(Object, EventArgs)
+		//======================================================================
+		private void radioButton5_CheckedChanged(Object sender, EventArgs e)
+		{
+			if (this.radioButton5.Checked)
 			{
 				this.imageCount = 5;
 			}

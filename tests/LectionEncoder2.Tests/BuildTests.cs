@@ -35,7 +35,7 @@ namespace LectionEncoder2.Tests
 
 			Ui.Call(form, "button1_Click", null, EventArgs.Empty);
 			Ui.Field<ComboBox>(form, "comboBox").SelectedIndex = 0;
-			Ui.Field<CheckBox>(form, "checkBox1").Checked = true;
+			Ui.Field<CheckBox>(form, "checkBoxGenerateNew").Checked = true;
 			LectionItem[] items = Ui.Field<LectionView>(form, "lectionView").Items.Cast<LectionItem>().OrderBy(i => i.LectionNumber).ToArray();
 			LectionItem item = items[0];
 			Guid guid = item.LectionGuid;

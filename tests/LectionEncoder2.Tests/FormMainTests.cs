@@ -34,7 +34,7 @@ namespace LectionEncoder2.Tests
 			Assert.Equal(Color.Gray, menu.Nodes[1].ForeColor);
 			Assert.True(Ui.Field<PanelTop>(form, "panelTop").Enabled);
 			Assert.True(Ui.Field<Panel>(form, "panel1").Enabled);
-			Assert.True(Ui.Field<DirectoryPathPanel>(form, "directoryPathPanel3").Enabled);
+			Assert.True(Ui.Field<DirectoryPathPanel>(form, "directoryPathPanel7z").Enabled);
 		}
 
 		[Fact]
@@ -48,14 +48,14 @@ namespace LectionEncoder2.Tests
 			TextBox textBox = Ui.Field<TextBox>(panelSearch, "textBox");
 
 			textBox.Text = "12, 7-300";
-			Ui.Call(panelSearch, "button2_Click", null, EventArgs.Empty);
+			Ui.Call(panelSearch, "buttonSearch_Click", null, EventArgs.Empty);
 
 			LectionNode[] lectures = Lectures(form);
 			Assert.Equal(new[] { true, true, false }, lectures.Select(node => node.Checked));
 			Assert.Same(lectures[1], form.lectionTreeView.SelectedNode);
 
 			textBox.Text = "без номеров";
-			Ui.Call(panelSearch, "button2_Click", null, EventArgs.Empty);
+			Ui.Call(panelSearch, "buttonSearch_Click", null, EventArgs.Empty);
 			Assert.Equal(string.Empty, textBox.Text);
 		}
 
@@ -98,26 +98,26 @@ namespace LectionEncoder2.Tests
 			string directory = Data.Temp();
 			Program.LoadSmall(directory);
 			FormMain form = Ui.Open("sl", Data.Menu(directory, "Блок", Data.Lecture(directory, "Первая", "sl", 12, 3, 0)));
-			string[] panels = { "directoryPathPanel1", "directoryPathPanel2", "directoryPathPanel3" };
+			string[] panels = { "directoryPathPanelWMETemp", "directoryPathPanelDestination", "directoryPathPanel7z" };
 			foreach (string name in panels)
 			{
 				DirectoryPathPanel panel = Ui.Field<DirectoryPathPanel>(form, name);
 				panel.DirectoryPath = Path.Combine(directory, name);
 				Ui.Field<EventHandler>(panel, "DirectorySelect")(panel, EventArgs.Empty);
 			}
-			CheckBox checkBox1 = Ui.Field<CheckBox>(form, "checkBox1");
-			CheckBox checkBox2 = Ui.Field<CheckBox>(form, "checkBox2");
+			CheckBox checkBoxGenerateNew = Ui.Field<CheckBox>(form, "checkBoxGenerateNew");
+			CheckBox checkBoxGenerateExists = Ui.Field<CheckBox>(form, "checkBoxGenerateExists");
 
 			Ui.Field<ComboBox>(form, "comboBox").SelectedIndex = 0;
-			checkBox2.Checked = true;
+			checkBoxGenerateExists.Checked = true;
 			Assert.True(Root.ApplicationSettings.GenerateExists);
-			checkBox1.Checked = false;
+			checkBoxGenerateNew.Checked = false;
 
 			Assert.Equal(panels.Select(name => Path.Combine(directory, name)), new[] { Root.ApplicationSettings.DirectoryWMETemp, Root.ApplicationSettings.DirectoryDestination, Root.ApplicationSettings.Directory7z });
 			Assert.Equal(0, Root.ApplicationSettings.ProfileIndex);
 			Assert.False(Root.ApplicationSettings.GenerateNew);
 			Assert.False(Root.ApplicationSettings.GenerateExists);
-			Assert.False(checkBox2.Enabled);
+			Assert.False(checkBoxGenerateExists.Enabled);
 		}
 	}
 }
