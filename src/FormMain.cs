@@ -59,13 +59,13 @@ namespace LectionEncoder2
 			this.comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			// One ProfileItem per profile in WmaSettings, numbered from 0 in document order, so
 			// ProfileIndex in the settings is a position in that list.
-			ArrayList arrayList = new ArrayList();
-			int num = 0;
+			ArrayList profileItems = new ArrayList();
+			int index = 0;
 			foreach (XmlElement profile in Root.ApplicationSettings.WmaSettings.Profiles)
 			{
-				arrayList.Add(new ProfileItem(num++, profile));
+				profileItems.Add(new ProfileItem(index++, profile));
 			}
-			this.comboBox.DataSource = (ProfileItem[])arrayList.ToArray(typeof(ProfileItem));
+			this.comboBox.DataSource = (ProfileItem[])profileItems.ToArray(typeof(ProfileItem));
 			this.comboBox.ValueMember = "Index";
 			this.comboBox.DisplayMember = "Description";
 			this.checkBoxGenerateNew.Visible = false;

@@ -792,12 +792,12 @@ namespace LectionEncoder2
 						// deleted in the finally block even when recognition throws. A thread
 						// abort is still passed on.
 						string filePath = Path.Combine(Root.DirectoryOcr, string.Format("ocr-{0:N}.jpg", Guid.NewGuid()));
-						string test = string.Empty;
+						string ocrText = string.Empty;
 						string ocr = string.Empty;
 						try
 						{
 							jpgFile.SaveImageOcr(filePath, encoderInfo, encoderParameters);
-							test = jpgFile.GetOcr(filePath);
+							ocrText = jpgFile.GetOcr(filePath);
 						}
 						finally
 						{
@@ -814,7 +814,7 @@ namespace LectionEncoder2
 						// Keeps digits and turns every other character into a dot. The three
 						// Replace passes each halve runs of dots, so "1234 - 56/78 : 90" ends up
 						// as "1234.56.78.90" before matching.
-						foreach (char c in test) if (char.IsDigit(c)) ocr += c; else ocr += "."; 
+						foreach (char c in ocrText) if (char.IsDigit(c)) ocr += c; else ocr += "."; 
 						ocr = ocr.Replace("..", ".");
 						ocr = ocr.Replace("..", ".");
 						ocr = ocr.Replace("..", ".");
